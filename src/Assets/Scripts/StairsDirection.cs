@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StairsDirection : MonoBehaviour {
+    public float angle;
+    public Vector3 upDirection;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FixPosOnAndroid : MonoBehaviour
+{
+	public Vector3 androidLocalPosition;
+	// Use this for initialization
+	void Awake ()
+	{
+		transform.localPosition = androidLocalPosition;
+	}
+}
