@@ -838,7 +838,15 @@ public class PlayerController : BaseUnitController {
 		}, 2.0f));
 	}
 	
-	public void HearedTalk (string phraseId, GameObject target, Color color, SpeechBubble.BubbleType type, bool playFaceAnimation = true) {
+	public void HearedTalk (string phraseId, GameObject target) {
+		HearedTalk (phraseId, target, SpeechBubble.white, SpeechBubble.BubbleType.speech);
+	}
+
+	public void HearedTalk (string phraseId, GameObject target, Color color, SpeechBubble.BubbleType type) {
+		HearedTalk (phraseId, target, color, type, true);
+	}
+
+	public void HearedTalk (string phraseId, GameObject target, Color color, SpeechBubble.BubbleType type, bool playFaceAnimation) {
 		NpcController npc = target.GetComponent <NpcController> ();
 		HUD.Instance ().AddSpeechBubble (I18n.GetString(phraseId), target, color, type,
 			Mathf.Clamp (npc == null ? 5.0f : npc.characterSound.lastPhraseTime, 2.0f, 5.0f));

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RalroRo.GameAnalytics;
 
 public class MurderState : BaseState {
 

@@ -41,7 +41,7 @@ public class InitLevel1 : MonoBehaviour
 
 	public static void SetupDayLight()
 	{
-		if(Account.Visual_Settings == QualityController.VisualSettings.MinVisuals) {
+		if(Account.Visual_Settings == Account.VisualSettings.low) {
 			RenderSettings.ambientIntensity = 1;
 			Light lightDay = GameObject.Find("PC Directional 3 lights GIs").GetComponent<Light>();
 
@@ -57,7 +57,7 @@ public class InitLevel1 : MonoBehaviour
 
 	public static void SetupNightLight()
 	{
-		if(Account.Visual_Settings == QualityController.VisualSettings.MinVisuals) {
+		if(Account.Visual_Settings == Account.VisualSettings.low) {
 			RenderSettings.ambientIntensity = 0.5f;
 		} else {
 			RenderSettings.ambientIntensity = 1;

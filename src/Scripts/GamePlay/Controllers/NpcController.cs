@@ -235,6 +235,11 @@ public class NpcController : BaseUnitController
         return Talk(strangeResponse, SpeechBubble.yellow);
     }
 
+    public float Talk(string textKey)
+    {
+        return Talk(textKey, SpeechBubble.white);
+    }
+
     public float Talk(string textKey, Color color)
     {
         string phrase = I18n.GetString(textKey);

@@ -122,7 +122,8 @@ public class ShopItemData
     {
         none,
         realmoney,
-        virtualmoney
+        virtualmoney,
+        completegame
     }
 
     public int id;

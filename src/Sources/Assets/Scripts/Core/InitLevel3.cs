@@ -56,7 +56,7 @@ public class InitLevel3 : MonoBehaviour {
 		GameObject.FindWithTag("Player").GetComponent<PlayerController>().OnSenpaiNear += (isSenpaiNear)=>{
 			if (target.IsAlive && isSenpaiNear && !flagSenpaiNear) {
 				var gameController = GameController.Instance();
-				if (gameController.GetShedule () == GameController.DaySchedule.lessons || gameController.GetShedule () == GameController.DaySchedule.day) {
+				if (gameController.GetShedule () == GameController.DaySchedule.lessons || gameController.GetShedule () == GameController.DaySchedule.afterLessons) {
 					flagSenpaiNear = true;
 					target.Talk("ui.quest.2.4", SpeechBubble.white);
 				}

@@ -1,0 +1,344 @@
+// Stand-in for the Unity engine (UnityEngine): Animator with parameters, states, transitions, state machine
+// behaviours and plain root motion; NavMeshAgent moving straight to its destination.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+
+    public class Avatar : Object { }
+    public class Motion : Object { }
+    public class AnimationClip : Motion { public float length = 1f; }
+    class AnimState { public string name; public int hash; public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); }
+    class AnimTransition { public string from, to; public int param; }
+
+    public class RuntimeAnimatorController : Object
+    {
+        internal List<AnimState> states = new List<AnimState>();
+        internal List<AnimTransition> transitions = new List<AnimTransition>();
+        // not Unity API: the host fills a controller with states (first = entry) and transitions; every Animator
+        // given this controller gets its own copies of the behaviours
+        public void AddState(string name, params StateMachineBehaviour[] behaviours)
+        {
+            AnimState s = new AnimState { name = name, hash = Animator.StringToHash(name) };
+            s.behaviours.AddRange(behaviours);
+            states.Add(s);
+        }
+        public void AddTransition(string from, string to, string parameterName)
+        {
+            transitions.Add(new AnimTransition { from = from, to = to, param = Animator.StringToHash(parameterName) });
+        }
+        internal virtual RuntimeAnimatorController Template() { return this; }
+    }
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+        internal override RuntimeAnimatorController Template()
+        {
+            return states.Count == 0 && runtimeAnimatorController != null ? runtimeAnimatorController.Template() : this;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int hash, fullHash;
+        internal float time;
+        public int shortNameHash { get { return hash; } }
+        public int nameHash { get { return hash; } }
+        public int fullPathHash { get { return fullHash; } }
+        public float normalizedTime { get { return time; } }
+        public float length { get { return 1f; } }
+        public float speed { get { return 1f; } }
+        public bool loop { get { return false; } }
+        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == hash || h == fullHash; }
+        public bool IsTag(string tag) { return false; }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public class Animator : Behaviour
+    {
+        RuntimeAnimatorController controller;
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return controller; }
+            set
+            {
+                if (ReferenceEquals(controller, value)) return;
+                controller = value;
+                current = null;
+                states = new List<AnimState>();
+                transitions = new List<AnimTransition>();
+                if (value == null) return;
+                RuntimeAnimatorController t = value.Template();
+                foreach (AnimState s in t.states)
+                {
+                    AnimState n = new AnimState { name = s.name, hash = s.hash };
+                    foreach (StateMachineBehaviour b in s.behaviours)
+                    {
+                        StateMachineBehaviour nb = (StateMachineBehaviour)EngineLoop.ShallowCopy(b);
+                        EngineLoop.CopyFields(b, nb, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                        n.behaviours.Add(nb);
+                    }
+                    states.Add(n);
+                }
+                transitions.AddRange(t.transitions);
+            }
+        }
+        public Avatar avatar;
+        public AnimatorUpdateMode updateMode;
+        public AnimatorCullingMode cullingMode;
+        public bool applyRootMotion = true;
+        public float speed = 1f;
+        Dictionary<int, float> floats = new Dictionary<int, float>();
+        Dictionary<int, int> ints = new Dictionary<int, int>();
+        Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        HashSet<int> triggers = new HashSet<int>();
+        List<AnimState> states = new List<AnimState>();
+        List<AnimTransition> transitions = new List<AnimTransition>();
+        AnimState current;
+        float time;
+        static readonly int SpeedHash = StringToHash("Speed");
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (char c in name ?? "") { h ^= c; h *= 16777619; }
+                return (int)h;
+            }
+        }
+
+        // ---- host-facing (not Unity API) ----
+        public void AddState(string name, params StateMachineBehaviour[] behaviours)
+        {
+            AnimState s = new AnimState { name = name, hash = StringToHash(name) };
+            s.behaviours.AddRange(behaviours);
+            states.Add(s);
+        }
+        public void AddTransition(string from, string to, string parameterName)
+        {
+            transitions.Add(new AnimTransition { from = from, to = to, param = StringToHash(parameterName) });
+        }
+
+        // ---- parameters ----
+        public void SetFloat(string name, float v) { SetFloat(StringToHash(name), v); }
+        public void SetFloat(int id, float v) { floats[id] = v; }
+        public void SetFloat(string name, float v, float dampTime, float deltaTime) { SetFloat(StringToHash(name), v, dampTime, deltaTime); }
+        public void SetFloat(int id, float v, float dampTime, float deltaTime)
+        {
+            float cur = GetFloat(id);
+            floats[id] = dampTime <= 0f ? v : cur + (v - cur) * Mathf.Clamp01(deltaTime / dampTime);
+        }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
+        public void SetInteger(string name, int v) { ints[StringToHash(name)] = v; }
+        public void SetInteger(int id, int v) { ints[id] = v; }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { int v; return ints.TryGetValue(id, out v) ? v : 0; }
+        public void SetBool(string name, bool v) { bools[StringToHash(name)] = v; }
+        public void SetBool(int id, bool v) { bools[id] = v; }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
+        public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
+        public void SetTrigger(int id) { triggers.Add(id); }
+        public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
+        public void ResetTrigger(int id) { triggers.Remove(id); }
+
+        // ---- states ----
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Play(StringToHash(stateName), layer, normalizedTime, stateName); }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Play(stateNameHash, layer, normalizedTime, null); }
+        void Play(int hash, int layer, float t, string name)
+        {
+            AnimState s = states.Find(x => x.hash == hash) ?? new AnimState { name = name, hash = hash };
+            Enter(s);
+            time = float.IsNegativeInfinity(t) ? 0f : t;
+        }
+        public void CrossFade(string stateName, float duration, int layer = -1) { Play(stateName, layer); }
+        public void CrossFade(int hash, float duration, int layer = -1) { Play(hash, layer); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(); }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        public bool IsInTransition(int layerIndex) { return false; }
+        public int layerCount { get { return 1; } }
+        public T GetBehaviour<T>() where T : StateMachineBehaviour
+        {
+            foreach (AnimState s in states) foreach (StateMachineBehaviour b in s.behaviours) if (b is T) return (T)b;
+            return null;
+        }
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+        {
+            List<T> r = new List<T>();
+            foreach (AnimState s in states) foreach (StateMachineBehaviour b in s.behaviours) if (b is T) r.Add((T)b);
+            return r.ToArray();
+        }
+        public void Rebind() { }
+        public void Update(float deltaTime) { Tick(deltaTime); }
+
+        AnimatorStateInfo Info()
+        {
+            string n = current == null ? null : current.name;
+            int h = current == null ? 0 : current.hash;
+            return new AnimatorStateInfo { hash = h, fullHash = n == null ? h : StringToHash("Base Layer." + n), time = time };
+        }
+
+        void Enter(AnimState s)
+        {
+            if (current != null) Call(current, 2);
+            current = s;
+            time = 0f;
+            Call(s, 0);
+        }
+
+        void Call(AnimState s, int what)
+        {
+            AnimatorStateInfo info = Info();
+            foreach (StateMachineBehaviour b in s.behaviours.ToArray())
+            {
+                try
+                {
+                    if (what == 0) b.OnStateEnter(this, info, 0);
+                    else if (what == 1) b.OnStateUpdate(this, info, 0);
+                    else b.OnStateExit(this, info, 0);
+                }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        internal void Tick(float dt)
+        {
+            dt *= speed;
+            if (current == null && states.Count > 0) Enter(states[0]);
+            foreach (AnimTransition t in transitions)
+            {
+                if (t.from != null && (current == null || t.from != current.name)) continue;
+                if (current != null && t.to == current.name) continue;
+                bool fire = triggers.Remove(t.param) || GetBool(t.param);
+                if (!fire) continue;
+                AnimState target = states.Find(x => x.name == t.to);
+                if (target != null) { Enter(target); break; }
+            }
+            time += dt;
+            if (current != null) Call(current, 1);
+            if (destroyed || !isActiveAndEnabled) return;
+
+            float sp = GetFloat(SpeedHash);
+            NavMeshAgent agent = go.GetComponentInParent<NavMeshAgent>();
+            if (sp > 0f && !(agent != null && agent.isActiveAndEnabled && agent.hasPath))
+                transform.position += transform.forward * sp * dt;
+
+            foreach (Component c in go.components.ToArray())
+            {
+                MonoBehaviour m = c as MonoBehaviour;
+                if (m != null && m.started && m.isActiveAndEnabled && EngineLoop.Find(m.GetType(), "OnAnimatorIK") != null)
+                    EngineLoop.Invoke(m, "OnAnimatorIK", 0, false);
+            }
+        }
+
+        internal override void AfterClone(Component source, Dictionary<object, object> map)
+        {
+            current = null;
+            time = 0f;
+            foreach (AnimState s in states)
+                for (int i = 0; i < s.behaviours.Count; i++)
+                {
+                    StateMachineBehaviour b = s.behaviours[i];
+                    object done;
+                    if (map.TryGetValue(b, out done)) { s.behaviours[i] = (StateMachineBehaviour)done; continue; }
+                    StateMachineBehaviour nb = (StateMachineBehaviour)EngineLoop.ShallowCopy(b);
+                    map[b] = nb;
+                    EngineLoop.CopyFields(b, nb, map);
+                    s.behaviours[i] = nb;
+                }
+        }
+
+        // ---- look-at and IK: values kept ----
+        Vector3 lookAt;
+        float lookWeight;
+        Dictionary<AvatarIKGoal, Vector3> ikPos = new Dictionary<AvatarIKGoal, Vector3>();
+        Dictionary<AvatarIKGoal, Quaternion> ikRot = new Dictionary<AvatarIKGoal, Quaternion>();
+        Dictionary<AvatarIKGoal, float> ikPosW = new Dictionary<AvatarIKGoal, float>(), ikRotW = new Dictionary<AvatarIKGoal, float>();
+        public void SetLookAtPosition(Vector3 p) { lookAt = p; }
+        public void SetLookAtWeight(float w, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { lookWeight = w; }
+        public void SetIKPosition(AvatarIKGoal g, Vector3 p) { ikPos[g] = p; }
+        public void SetIKRotation(AvatarIKGoal g, Quaternion q) { ikRot[g] = q; }
+        public void SetIKPositionWeight(AvatarIKGoal g, float w) { ikPosW[g] = w; }
+        public void SetIKRotationWeight(AvatarIKGoal g, float w) { ikRotW[g] = w; }
+        public Vector3 GetIKPosition(AvatarIKGoal g) { Vector3 v; return ikPos.TryGetValue(g, out v) ? v : transform.position; }
+        public float GetIKPositionWeight(AvatarIKGoal g) { float v; return ikPosW.TryGetValue(g, out v) ? v : 0f; }
+    }
+
+    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
+
+    public class NavMeshPath
+    {
+        internal Vector3[] points = new Vector3[0];
+        public Vector3[] corners { get { return points; } }
+        public void ClearCorners() { points = new Vector3[0]; }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
+        public bool autoBraking = true, autoRepath = true, updatePosition = true, updateRotation = true;
+        public int avoidancePriority = 50, areaMask = -1;
+        public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
+        Vector3 target, vel;
+        bool has;
+        public bool isStopped;
+
+        public Vector3 destination { get { return has ? target : transform.position; } set { SetDestination(value); } }
+        public bool SetDestination(Vector3 p) { target = p; has = true; return true; }
+        public bool hasPath { get { return has; } }
+        public bool pathPending { get { return false; } }
+        public bool isOnNavMesh { get { return true; } }
+        public bool isPathStale { get { return false; } }
+        public float remainingDistance { get { return has ? Vector3.Distance(transform.position, target) : 0f; } }
+        public Vector3 velocity { get { return vel; } set { vel = value; } }
+        public Vector3 desiredVelocity { get { return has && !isStopped && remainingDistance > stoppingDistance ? (target - transform.position).normalized * speed : Vector3.zero; } }
+        public Vector3 steeringTarget { get { return destination; } }
+        public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
+        public void Stop() { isStopped = true; vel = Vector3.zero; }
+        public void Stop(bool stopUpdates) { Stop(); }
+        public void Resume() { isStopped = false; }
+        public void ResetPath() { has = false; vel = Vector3.zero; }
+        public bool Warp(Vector3 p) { transform.position = p; has = false; return true; }
+        public void Move(Vector3 offset) { transform.position += offset; }
+        public bool CalculatePath(Vector3 p, NavMeshPath path) { path.points = new[] { transform.position, p }; return true; }
+        public bool SetPath(NavMeshPath path) { if (path.points.Length == 0) return false; return SetDestination(path.points[path.points.Length - 1]); }
+        public NavMeshPath path { get { NavMeshPath p = new NavMeshPath(); if (has) CalculatePath(target, p); return p; } }
+
+        internal void Tick(float dt)
+        {
+            vel = Vector3.zero;
+            if (!has || isStopped || dt <= 0f) return;
+            Vector3 to = target - transform.position;
+            float dist = to.magnitude, step = Math.Min(speed * dt, dist - stoppingDistance);
+            if (dist < 1e-4f || step <= 0f) return;
+            Vector3 dir = to / dist;
+            vel = dir * speed;
+            if (updatePosition) transform.position += dir * step;
+            Vector3 flat = new Vector3(dir.x, 0, dir.z);
+            if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
+        }
+    }
+
+    public class NavMeshObstacle : Behaviour
+    {
+        public bool carving;
+        public Vector3 center, size = Vector3.one;
+        public float radius = 0.5f, height = 2f;
+    }
+}

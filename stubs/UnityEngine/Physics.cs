@@ -1,0 +1,297 @@
+// Stand-in for the Unity engine (UnityEngine): colliders, trigger messages by overlap, raycasts, Rigidbody flags.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+        public Vector3 min { get { return center - extents; } }
+        public Vector3 max { get { return center + extents; } }
+        public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
+        public bool Intersects(Bounds o) { Vector3 a = min, b = max, c = o.min, d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
+        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
+    }
+
+    public struct Ray
+    {
+        Vector3 o, d;
+        public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
+        public Vector3 origin { get { return o; } set { o = value; } }
+        public Vector3 direction { get { return d; } set { d = value.normalized; } }
+        public Vector3 GetPoint(float distance) { return o + d * distance; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform { get { return collider == null ? null : collider.transform; } }
+        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+    }
+
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+    }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) { return m.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+        public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
+        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+    }
+
+    public class Rigidbody : Component
+    {
+        public bool isKinematic, useGravity = true, detectCollisions = true;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public Vector3 velocity, angularVelocity;
+        public RigidbodyConstraints constraints;
+        public CollisionDetectionMode collisionDetectionMode;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public void MovePosition(Vector3 p) { transform.position = p; }
+        public void MoveRotation(Quaternion r) { transform.rotation = r; }
+        public void AddForce(Vector3 f) { }
+        public void AddForce(Vector3 f, ForceMode mode) { }
+        public void Sleep() { }
+        public void WakeUp() { }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true, isTrigger;
+        public Rigidbody attachedRigidbody { get { return go == null ? null : go.GetComponentInParent<Rigidbody>(); } }
+        internal virtual Bounds Local() { return new Bounds(Vector3.zero, Vector3.zero); }
+        internal bool Sphere(out Vector3 c, out float r)
+        {
+            SphereCollider s = this as SphereCollider;
+            c = Vector3.zero; r = 0;
+            if (s == null) return false;
+            Vector3 ls = transform.lossyScale;
+            c = transform.TransformPoint(s.center);
+            r = s.radius * Math.Max(Math.Abs(ls.x), Math.Max(Math.Abs(ls.y), Math.Abs(ls.z)));
+            return true;
+        }
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds l = Local();
+                Vector3 e = Vector3.Scale(l.extents, transform.lossyScale);
+                Quaternion q = transform.rotation;
+                Vector3 ax = q * new Vector3(e.x, 0, 0), ay = q * new Vector3(0, e.y, 0), az = q * new Vector3(0, 0, e.z);
+                Vector3 ext = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+                return new Bounds(transform.TransformPoint(l.center), ext * 2f);
+            }
+        }
+        public Vector3 ClosestPoint(Vector3 p) { return bounds.ClosestPoint(p); }
+        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
+        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+        {
+            hit = new RaycastHit();
+            float d;
+            if (!Physics.Hit(this, ray.origin, ray.direction, 0f, out d) || d > maxDistance) return false;
+            hit = Physics.MakeHit(this, ray.origin, ray.direction, d);
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override Bounds Local() { return new Bounds(center, size); }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Bounds Local() { return new Bounds(center, Vector3.one * radius * 2f); }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        internal override Bounds Local()
+        {
+            float h = Math.Max(height, radius * 2f), d = radius * 2f;
+            return new Bounds(center, new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d));
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public bool convex;
+        internal override Bounds Local() { return new Bounds(Vector3.zero, Vector3.one); }
+    }
+
+    public static class Physics
+    {
+        public static bool queriesHitTriggers = true;
+        public const int DefaultRaycastLayers = ~4;
+        public const int AllLayers = -1;
+        public const int IgnoreRaycastLayer = 4;
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+
+        static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+        internal static void ResetAll() { touching.Clear(); queriesHitTriggers = true; }
+
+        static bool Usable(Collider c) { return c.enabled && !c.destroyed && c.go != null && c.go.live && c.go.activeInHierarchy; }
+
+        static List<Collider> All()
+        {
+            List<Collider> r = new List<Collider>();
+            foreach (Collider c in EngineLoop.Live<Collider>()) if (c.enabled) r.Add(c);
+            return r;
+        }
+
+        internal static bool Overlap(Collider a, Collider b)
+        {
+            Vector3 ca, cb; float ra, rb;
+            bool sa = a.Sphere(out ca, out ra), sb = b.Sphere(out cb, out rb);
+            if (sa && sb) return (ca - cb).sqrMagnitude <= (ra + rb) * (ra + rb);
+            if (sa) return (b.bounds.ClosestPoint(ca) - ca).sqrMagnitude <= ra * ra;
+            if (sb) return (a.bounds.ClosestPoint(cb) - cb).sqrMagnitude <= rb * rb;
+            return a.bounds.Intersects(b.bounds);
+        }
+
+        // trigger enter/stay/exit by overlap, once a frame
+        internal static void Tick()
+        {
+            List<Collider> all = All();
+            HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                {
+                    Collider a = all[i], b = all[j];
+                    if (!a.isTrigger && !b.isTrigger) continue;
+                    if (a.go == b.go || a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform)) continue;
+                    Rigidbody ra = a.attachedRigidbody;
+                    if ((ra != null && ra == b.attachedRigidbody) || !Overlap(a, b)) continue;
+                    KeyValuePair<Collider, Collider> p = new KeyValuePair<Collider, Collider>(a, b), q = new KeyValuePair<Collider, Collider>(b, a);
+                    if (touching.Contains(q)) p = q;
+                    now.Add(p);
+                }
+            List<KeyValuePair<Collider, Collider>> old = new List<KeyValuePair<Collider, Collider>>(touching);
+            touching = now;
+            foreach (KeyValuePair<Collider, Collider> p in old)
+                if (!now.Contains(p) && Usable(p.Key) && Usable(p.Value)) Pair(p, "OnTriggerExit");
+            foreach (KeyValuePair<Collider, Collider> p in now)
+                if (Usable(p.Key) && Usable(p.Value)) Pair(p, old.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
+        }
+
+        static void Pair(KeyValuePair<Collider, Collider> p, string message) { Notify(p.Key, p.Value, message); Notify(p.Value, p.Key, message); }
+
+        static void Notify(Collider self, Collider other, string message)
+        {
+            if (!Usable(self) || !Usable(other)) return;
+            List<GameObject> targets = new List<GameObject> { self.go };
+            Rigidbody rb = self.attachedRigidbody;
+            if (rb != null && rb.go != self.go) targets.Add(rb.go);
+            foreach (GameObject g in targets)
+                foreach (Component c in g.components.ToArray())
+                {
+                    MonoBehaviour m = c as MonoBehaviour;
+                    if (m != null && m.isActiveAndEnabled && m.awoken && EngineLoop.Find(m.GetType(), message) != null)
+                        EngineLoop.Invoke(m, message, other, false);
+                }
+        }
+
+        // ray (optionally thickened by radius) against one collider; distance along the ray
+        internal static bool Hit(Collider c, Vector3 o, Vector3 d, float radius, out float dist)
+        {
+            dist = 0;
+            Vector3 cs; float rs;
+            if (c.Sphere(out cs, out rs))
+            {
+                float r = rs + radius;
+                Vector3 m = o - cs;
+                float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
+                if (cc <= 0 || b > 0) return false;
+                float disc = b * b - cc;
+                if (disc < 0) return false;
+                dist = Math.Max(0f, -b - (float)Math.Sqrt(disc));
+                return true;
+            }
+            Bounds bb = c.bounds;
+            bb.extents += Vector3.one * radius;
+            if (bb.Contains(o)) return false;
+            float tmin = 0f, tmax = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = o[i], di = d[i], lo = bb.min[i], hi = bb.max[i];
+                if (Math.Abs(di) < 1e-8f) { if (oi < lo || oi > hi) return false; continue; }
+                float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
+                if (tmin > tmax) return false;
+            }
+            dist = tmin;
+            return true;
+        }
+
+        internal static RaycastHit MakeHit(Collider c, Vector3 o, Vector3 d, float dist)
+        {
+            Vector3 p = o + d * dist;
+            Vector3 n = (p - c.bounds.center).normalized;
+            return new RaycastHit { collider = c, distance = dist, point = p, normal = n.sqrMagnitude > 0 ? n : -d };
+        }
+
+        static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        {
+            hit = new RaycastHit();
+            Vector3 d = direction.normalized;
+            if (d.sqrMagnitude == 0) return false;
+            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            float best = float.MaxValue;
+            foreach (Collider c in All())
+            {
+                if ((layerMask & (1 << c.go.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+                float dist;
+                if (Hit(c, origin, d, radius, out dist) && dist <= maxDistance && dist < best) { best = dist; hit = MakeHit(c, origin, d, dist); }
+            }
+            return hit.collider != null;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction)
+        { RaycastHit h; return Cast(origin, 0, direction, out h, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { RaycastHit h; return Cast(origin, 0, direction, out h, maxDistance, layerMask, q); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { return Cast(origin, 0, direction, out hit, maxDistance, layerMask, q); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { return Cast(ray.origin, 0, ray.direction, out hit, maxDistance, layerMask, q); }
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { RaycastHit h; return Cast(ray.origin, 0, ray.direction, out h, maxDistance, layerMask, q); }
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { return Cast(origin, radius, direction, out hit, maxDistance, layerMask, q); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        { return Cast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, q); }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
+        { RaycastHit h; return Cast(start, 0, end - start, out h, (end - start).magnitude, layerMask, QueryTriggerInteraction.UseGlobal); }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+        {
+            List<Collider> r = new List<Collider>();
+            foreach (Collider c in All())
+                if ((layerMask & (1 << c.go.layer)) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) r.Add(c);
+            return r.ToArray();
+        }
+    }
+}
