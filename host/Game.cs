@@ -209,6 +209,7 @@ public static class Game
         if (gc != null && Application.loadedLevel != 0)
             state += ", " + gc.GetShedule() + ", day time " + (int)gc.timeSinceDayStart + " s" + (gc.isGameInProgress ? "" : " (not in progress)");
         if (Time.timeScale == 0) state += ", paused";
+        state += ", coins " + Account.Coins + ", chapters passed " + Account.LevelsPassed;
         Out("scene: " + state);
         Out("screens: " + (screens.Count > 0 ? string.Join(", ", screens.ToArray()) : "none"));
 
@@ -219,11 +220,17 @@ public static class Game
             if (item != null && item.data != null)
                 Out("item " + go.name + ": " + Clean(item.titleLabel.text) + ", " + Clean(item.priceLabel.text)
                     + (item.activeBgSprite != null && item.activeBgSprite.enabled ? " (selected)" : ""));
+            if (OtherExamPage(go)) continue;
+            HUD hud = go.GetComponent<HUD>();
+            if (hud != null && hud.actionButton != null && hud.actionButton.gameObject.activeInHierarchy)
+                Out("action: " + hud.actionButtonIcon.spriteName);
+            if (hud != null && hud.weaponComponentSprite != null && hud.weaponComponentSprite.gameObject.activeInHierarchy)
+                Out("weapon: " + hud.weaponComponentSprite.spriteName);
             UILabel l = go.GetComponent<UILabel>();
             if (l != null && l.enabled && Alpha(go) > 0.01f && go.GetComponentInParent<ShopItem>() == null)
             {
                 string text = Clean(l.text);
-                if (text.Length > 0) Out(LabelTitle(go) + ": " + text);
+                if (text.Length > 0) Out(LabelTitle(go) + ": " + text + ExamMark(go, l));
             }
             UIPopupList pl = go.GetComponent<UIPopupList>();
             if (pl != null) Out("popup " + go.name + ": " + pl.value + " [" + string.Join(", ", pl.items.ToArray()) + "]");
@@ -240,6 +247,28 @@ public static class Game
         if (toggles.Count > 0) Out("toggles: " + string.Join(", ", toggles.ToArray()));
         Out("buttons: " + (buttons.Count > 0 ? string.Join(", ", buttons.ToArray()) : "none"));
         if (disabled.Count > 0) Out("disabled: " + string.Join(", ", disabled.ToArray()));
+    }
+
+    // The exam's pages lie on top of each other: only the current one is read.
+    static bool OtherExamPage(GameObject go)
+    {
+        ExamScreen exam = go.GetComponentInParent<ExamScreen>();
+        if (exam == null || exam.pages == null || exam.currentPage < 0 || exam.currentPage >= exam.pages.Length) return false;
+        GameObject page = exam.pages[exam.currentPage];
+        bool inSomePage = false;
+        foreach (GameObject p in exam.pages)
+            if (p != null && go.transform.IsChildOf(p.transform)) inSomePage = true;
+        return inSomePage && !go.transform.IsChildOf(page.transform);
+    }
+
+    // ExamScreen colours the chosen answer orange and, once marked, the correct one green.
+    static string ExamMark(GameObject go, UILabel l)
+    {
+        if (go.name != "Label" || go.GetComponentInParent<ExamScreen>() == null) return "";
+        Color c = l.color;
+        if (c.r > 0.9f && c.g > 0.6f && c.g < 0.7f && c.b < 0.1f) return " (chosen)";
+        if (c.r < 0.1f && c.g > 0.7f && c.b < 0.2f) return " (correct)";
+        return "";
     }
 
     static string ScreenName(GameObject go)
@@ -331,13 +360,11 @@ public static class Game
         int hash = spec.LastIndexOf('#');
         if (hash > 0 && int.TryParse(spec.Substring(hash + 1), out index)) spec = spec.Substring(0, hash);
         else index = 1;
+        // "Chapter3" means the chapter button "3" (StartNewChapter reads the chapter from the button's name)
+        Match m = Regex.Match(spec, @"^chapter\s*(\d)$", RegexOptions.IgnoreCase);
+        if (m.Success) spec = m.Groups[1].Value;
         List<GameObject> live = Active();
         List<GameObject> found = Candidates(live, spec);
-        if (found.Count == 0)
-        {
-            Match m = Regex.Match(spec, @"^chapter\s*(\d)$", RegexOptions.IgnoreCase);
-            if (m.Success) found = Candidates(live, m.Groups[1].Value);
-        }
         if (found.Count == 0)
         {
             bool inactive = false;

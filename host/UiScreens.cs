@@ -69,13 +69,15 @@ public static partial class Ui
         return go;
     }
 
+    // SpeechBubbleWithTask: after a few seconds its label moves into the HUD's task line (GoalLabelAnchor).
     static GameObject BuildTaskBubble()
     {
         GameObject go = Node("TaskBubble", null);
-        go.AddComponent<SpeechBubbleWithTask>();
-        Texture("TaskBubbleBackground", go.transform, 360, 140);
-        Sprite("TaskBubbleIcon", go.transform, "kill");
-        Label("TaskBubbleText", go.transform, "");
+        SpeechBubbleWithTask b = go.AddComponent<SpeechBubbleWithTask>();
+        b.bubble = Texture("TaskBubbleBackground", go.transform, 360, 140);
+        b.iconSprite = Sprite("TaskBubbleIcon", go.transform, "task-kill");
+        b.label = Label("TaskLabel", go.transform, "");
+        Fade(b.label.gameObject, 1f, 0f, 1f);
         return go;
     }
 

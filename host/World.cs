@@ -176,8 +176,23 @@ public static partial class World
 
     public static void BuildSchoolScene()
     {
-        BuildGameController(School.Waypoints);
+        BuildGameController(School.Waypoints).gameObject.AddComponent<WorldDayEnd>();
         BuildSoundController();
         School.Build();
+    }
+}
+
+// The school closes: once the day's last step (dayEnd) has run its time, the day is over
+// (GameController.DayEnd, which nothing in the scripts calls: the original scene's clock did).
+public class WorldDayEnd : MonoBehaviour
+{
+    void Start()
+    {
+        GameController gc = GetComponent<GameController>();
+        gc.OnDayScheduleChanged += s =>
+        {
+            if (s == GameController.DaySchedule.dayEnd)
+                StartCoroutine(Actions.DelayCall(() => SendMessage("DayEnd"), gc.dayScheduleDurations[(int)s]));
+        };
     }
 }

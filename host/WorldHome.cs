@@ -34,7 +34,7 @@ public static partial class World
             // (StartGameDoor / StartGameBed) and shows its marker; the player's trigger reaches them
             // from the spawn points beside them
             GameObject door = Node("DoorCollider", null, 39f, -3.6f, -59.2f);
-            Box(door, 4.5f, 2.5f, 1.2f);
+            Box(door, 4.5f, 2.5f, 2f);
             Node("marker_door", null, 39f, -1f, -59.2f);
             GameObject bed = Node("Bed_00", null, 42.2f, -3.6f, -59.3f);
             Box(bed, 1.6f, 1f, 3f);

@@ -179,7 +179,7 @@ public class GameController : MonoBehaviour {
         GameObject.FindWithTag("Player").GetComponent<PlayerController>().characterSound.PlayLevelFailed();
         GameObject.FindWithTag("Player").GetComponent<PlayerController>().StopDragOnDeath();
         GameObject.FindWithTag("Player").GetComponent<PlayerController>().IsInputEnabled = false;
-        ScreenController.Instance().GetExamScreen().CloseTest();
+        if (ScreenController.Instance().GetExamScreen() != null) ScreenController.Instance().GetExamScreen().CloseTest();
         ScreenController.Instance().ShowDialogLabel(I18n.GetString("ui.dialog.senpai_scared"));
         StartCoroutine(Actions.DelayCall(() => {
             OnRestrartDay();

@@ -6,12 +6,9 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
 
     public class Avatar : Object { }
-    public class Motion : Object { }
-    public class AnimationClip : Motion { public float length = 1f; }
     class AnimState { public string name; public int hash; public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); }
     class AnimTransition { public string from, to; public int param; }
 
@@ -50,13 +47,9 @@ namespace UnityEngine
         internal float time;
         public int shortNameHash { get { return hash; } }
         public int nameHash { get { return hash; } }
-        public int fullPathHash { get { return fullHash; } }
         public float normalizedTime { get { return time; } }
         public float length { get { return 1f; } }
-        public float speed { get { return 1f; } }
-        public bool loop { get { return false; } }
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == hash || h == fullHash; }
-        public bool IsTag(string tag) { return false; }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -64,8 +57,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
@@ -99,7 +90,6 @@ namespace UnityEngine
         }
         public Avatar avatar;
         public AnimatorUpdateMode updateMode;
-        public AnimatorCullingMode cullingMode;
         public bool applyRootMotion = true;
         public float speed = 1f;
         Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -147,8 +137,6 @@ namespace UnityEngine
         public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
         public void SetInteger(string name, int v) { ints[StringToHash(name)] = v; }
         public void SetInteger(int id, int v) { ints[id] = v; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return ints.TryGetValue(id, out v) ? v : 0; }
         public void SetBool(string name, bool v) { bools[StringToHash(name)] = v; }
         public void SetBool(int id, bool v) { bools[id] = v; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
@@ -167,26 +155,12 @@ namespace UnityEngine
             Enter(s);
             time = float.IsNegativeInfinity(t) ? 0f : t;
         }
-        public void CrossFade(string stateName, float duration, int layer = -1) { Play(stateName, layer); }
-        public void CrossFade(int hash, float duration, int layer = -1) { Play(hash, layer); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(); }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-        public bool IsInTransition(int layerIndex) { return false; }
-        public int layerCount { get { return 1; } }
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
             foreach (AnimState s in states) foreach (StateMachineBehaviour b in s.behaviours) if (b is T) return (T)b;
             return null;
         }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            List<T> r = new List<T>();
-            foreach (AnimState s in states) foreach (StateMachineBehaviour b in s.behaviours) if (b is T) r.Add((T)b);
-            return r.ToArray();
-        }
-        public void Rebind() { }
-        public void Update(float deltaTime) { Tick(deltaTime); }
-
         AnimatorStateInfo Info()
         {
             string n = current == null ? null : current.name;
@@ -264,37 +238,24 @@ namespace UnityEngine
                 }
         }
 
-        // ---- look-at and IK: values kept ----
-        Vector3 lookAt;
-        float lookWeight;
-        Dictionary<AvatarIKGoal, Vector3> ikPos = new Dictionary<AvatarIKGoal, Vector3>();
-        Dictionary<AvatarIKGoal, Quaternion> ikRot = new Dictionary<AvatarIKGoal, Quaternion>();
-        Dictionary<AvatarIKGoal, float> ikPosW = new Dictionary<AvatarIKGoal, float>(), ikRotW = new Dictionary<AvatarIKGoal, float>();
-        public void SetLookAtPosition(Vector3 p) { lookAt = p; }
-        public void SetLookAtWeight(float w, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { lookWeight = w; }
-        public void SetIKPosition(AvatarIKGoal g, Vector3 p) { ikPos[g] = p; }
-        public void SetIKRotation(AvatarIKGoal g, Quaternion q) { ikRot[g] = q; }
-        public void SetIKPositionWeight(AvatarIKGoal g, float w) { ikPosW[g] = w; }
-        public void SetIKRotationWeight(AvatarIKGoal g, float w) { ikRotW[g] = w; }
-        public Vector3 GetIKPosition(AvatarIKGoal g) { Vector3 v; return ikPos.TryGetValue(g, out v) ? v : transform.position; }
-        public float GetIKPositionWeight(AvatarIKGoal g) { float v; return ikPosW.TryGetValue(g, out v) ? v : 0f; }
+        // ---- look-at and IK: there is no skeleton to bend ----
+        public void SetLookAtPosition(Vector3 p) { }
+        public void SetLookAtWeight(float w) { }
+        public void SetIKPosition(AvatarIKGoal g, Vector3 p) { }
+        public void SetIKRotation(AvatarIKGoal g, Quaternion q) { }
+        public void SetIKPositionWeight(AvatarIKGoal g, float w) { }
+        public void SetIKRotationWeight(AvatarIKGoal g, float w) { }
     }
-
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
     public class NavMeshPath
     {
         internal Vector3[] points = new Vector3[0];
         public Vector3[] corners { get { return points; } }
-        public void ClearCorners() { points = new Vector3[0]; }
     }
 
     public class NavMeshAgent : Behaviour
     {
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool autoBraking = true, autoRepath = true, updatePosition = true, updateRotation = true;
-        public int avoidancePriority = 50, areaMask = -1;
-        public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
+        public float speed = 3.5f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f;
         Vector3 target, vel;
         bool has;
         public bool isStopped;
@@ -303,22 +264,13 @@ namespace UnityEngine
         public bool SetDestination(Vector3 p) { target = p; has = true; return true; }
         public bool hasPath { get { return has; } }
         public bool pathPending { get { return false; } }
-        public bool isOnNavMesh { get { return true; } }
-        public bool isPathStale { get { return false; } }
         public float remainingDistance { get { return has ? Vector3.Distance(transform.position, target) : 0f; } }
         public Vector3 velocity { get { return vel; } set { vel = value; } }
         public Vector3 desiredVelocity { get { return has && !isStopped && remainingDistance > stoppingDistance ? (target - transform.position).normalized * speed : Vector3.zero; } }
-        public Vector3 steeringTarget { get { return destination; } }
-        public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
         public void Stop() { isStopped = true; vel = Vector3.zero; }
-        public void Stop(bool stopUpdates) { Stop(); }
         public void Resume() { isStopped = false; }
         public void ResetPath() { has = false; vel = Vector3.zero; }
-        public bool Warp(Vector3 p) { transform.position = p; has = false; return true; }
-        public void Move(Vector3 offset) { transform.position += offset; }
         public bool CalculatePath(Vector3 p, NavMeshPath path) { path.points = new[] { transform.position, p }; return true; }
-        public bool SetPath(NavMeshPath path) { if (path.points.Length == 0) return false; return SetDestination(path.points[path.points.Length - 1]); }
-        public NavMeshPath path { get { NavMeshPath p = new NavMeshPath(); if (has) CalculatePath(target, p); return p; } }
 
         internal void Tick(float dt)
         {
@@ -329,16 +281,11 @@ namespace UnityEngine
             if (dist < 1e-4f || step <= 0f) return;
             Vector3 dir = to / dist;
             vel = dir * speed;
-            if (updatePosition) transform.position += dir * step;
+            transform.position += dir * step;
             Vector3 flat = new Vector3(dir.x, 0, dir.z);
-            if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
+            if (flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
         }
     }
 
-    public class NavMeshObstacle : Behaviour
-    {
-        public bool carving;
-        public Vector3 center, size = Vector3.one;
-        public float radius = 0.5f, height = 2f;
-    }
+    public class NavMeshObstacle : Behaviour { }
 }

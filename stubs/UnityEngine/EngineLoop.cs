@@ -19,7 +19,7 @@ namespace UnityEngine
         static Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         public static bool QuitRequested;
-        public static IEnumerable<GameObject> SceneObjects { get { return Snapshot(); } }
+        public static IEnumerable<GameObject> SceneObjects { get { return objects.ToArray(); } }
 
         public static void RegisterScene(int index, Action build) { scenes[index] = build; }
 
@@ -58,11 +58,11 @@ namespace UnityEngine
             }
             SendAll("Update");
             Resume(Coroutine.Wait.Frame);
-            foreach (Animator a in Live<Animator>()) if (a.enabled && a.isActiveAndEnabled) a.Tick(Time.deltaTime);
+            foreach (Animator a in Live<Animator>()) if (a.isActiveAndEnabled) a.Tick(a.updateMode == AnimatorUpdateMode.UnscaledTime ? dt : Time.deltaTime);
             foreach (NavMeshAgent n in Live<NavMeshAgent>()) if (n.isActiveAndEnabled) n.Tick(Time.deltaTime);
             SendAll("LateUpdate");
             List<Event> events = Input.TakeEvents();
-            events.Add(new Event { type = EventType.Repaint, shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift) });
+            events.Add(new Event { type = EventType.Repaint, shift = Input.Shift });
             foreach (Event e in events)
             {
                 Event.current = e;
@@ -71,8 +71,9 @@ namespace UnityEngine
             Resume(Coroutine.Wait.EndOfFrame);
             foreach (AsyncOperation op in operations.ToArray()) op.Tick();
             operations.RemoveAll(o => o.isDone);
-            foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
-                if (d.Value <= Time.time) { toDestroy.Remove(d); DestroyNow(d.Key); }
+            List<KeyValuePair<Object, float>> due = toDestroy.FindAll(d => d.Value <= Time.time);
+            toDestroy.RemoveAll(d => d.Value <= Time.time);
+            foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key);
             coroutines.RemoveAll(c => c.done);
             Input.EndFrame();
         }
@@ -88,10 +89,12 @@ namespace UnityEngine
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); coroutines.Clear(); pending = new List<GameObject>(); scenes.Clear(); toDestroy.Clear(); operations.Clear();
             deferDepth = quietDepth = assetDepth = 0;
+            Dirty();
             Resources.Clear();
             Input.ResetAll();
             Physics.ResetAll();
             Time.ResetAll();
+            Random.InitState(1);
             QuitRequested = false;
             Application.loadedLevel = 0;
             PlayerPrefs.Load();
@@ -101,17 +104,32 @@ namespace UnityEngine
         internal static void Register(GameObject go)
         {
             if (assetDepth > 0) { go.isAsset = true; return; }
+            Dirty();
             objects.Add(go);
             if (deferDepth > 0 || quietDepth > 0) pending.Add(go); else go.live = true;
         }
-        internal static GameObject[] Snapshot() { return objects.ToArray(); }
 
+        // components of live active objects, rebuilt only after the scene changed (objects, components, activity, parents)
+        internal static int version;
+        static int cachedVersion = -1;
+        static List<Component> active = new List<Component>();
+        internal static void Dirty() { version++; }
+        static void Walk(Transform t)
+        {
+            if (!t.go.activeSelfFlag || !t.go.live) return;
+            active.AddRange(t.go.components);
+            foreach (Transform c in t.children) Walk(c);
+        }
         internal static List<T> Live<T>() where T : Component
         {
+            if (cachedVersion != version)
+            {
+                active.Clear();
+                foreach (GameObject go in objects) if (go.transform.parentT == null) Walk(go.transform);
+                cachedVersion = version;
+            }
             List<T> r = new List<T>();
-            foreach (GameObject go in objects.ToArray())
-                if (go.live && go.activeInHierarchy)
-                    foreach (Component c in go.components.ToArray()) if (c is T && !c.destroyed) r.Add((T)c);
+            foreach (Component c in active) if (c is T && !c.destroyed) r.Add((T)c);
             return r;
         }
 
@@ -123,6 +141,7 @@ namespace UnityEngine
 
         static void Activate(List<GameObject> list)
         {
+            Dirty();
             foreach (GameObject go in list) if (!go.destroyed) go.live = true;
             foreach (GameObject go in list)
                 if (!go.destroyed && go.activeInHierarchy)
@@ -133,6 +152,7 @@ namespace UnityEngine
 
         internal static void OnAdded(Component c)
         {
+            Dirty();
             if (!c.go.live || !c.go.activeInHierarchy) return;
             c.awoken = true;
             Send(c, "Awake");
@@ -152,6 +172,7 @@ namespace UnityEngine
 
         internal static void SyncTree(GameObject root)
         {
+            Dirty();
             List<GameObject> list = new List<GameObject>();
             Subtree(root.transform, list);
             foreach (GameObject go in list)
@@ -159,8 +180,7 @@ namespace UnityEngine
                     foreach (Component c in go.components.ToArray()) if (!c.awoken && !c.destroyed) { c.awoken = true; Send(c, "Awake"); }
             foreach (GameObject go in list)
                 foreach (Component c in go.components.ToArray()) if (c is Behaviour) SyncEnabled((Behaviour)c);
-            foreach (Coroutine co in coroutines)
-                if (co.owner.go != null && !co.owner.go.activeInHierarchy && list.Contains(co.owner.go)) co.done = true;
+            foreach (Coroutine co in coroutines) if (co.owner.go != null && !co.owner.go.activeInHierarchy) co.done = true;
         }
 
         // ---- messages by reflection ----
@@ -217,7 +237,6 @@ namespace UnityEngine
                 object y = top.Current;
                 c.frame = Time.frameCount + 1;
                 if (y is WaitForSeconds) { c.wait = Coroutine.Wait.Time; c.until = Time.time + ((WaitForSeconds)y).seconds; }
-                else if (y is WaitForSecondsRealtime) { c.wait = Coroutine.Wait.RealTime; c.until = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).seconds; }
                 else if (y is WaitForEndOfFrame) { c.wait = Coroutine.Wait.EndOfFrame; c.frame = Time.frameCount; }
                 else if (y is WaitForFixedUpdate) c.wait = Coroutine.Wait.Fixed;
                 else if (y is Coroutine) { c.wait = Coroutine.Wait.Routine; c.waitRoutine = (Coroutine)y; }
@@ -239,11 +258,17 @@ namespace UnityEngine
         }
 
         // ---- destroy ----
-        internal static void ScheduleDestroy(Object o, float t) { toDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
+        internal static void ScheduleDestroy(Object o, float t)
+        {
+            GameObject g = o is Component ? ((Component)o).go : o as GameObject;
+            if (g != null && g.isAsset) Debug.LogWarning("Destroying assets is not permitted: " + g.name);
+            else toDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + t));
+        }
 
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
+            Dirty();
             GameObject go = o as GameObject;
             Component comp = o as Component;
             if (comp is Transform) go = comp.go;
@@ -253,7 +278,8 @@ namespace UnityEngine
                 Subtree(go.transform, list);
                 foreach (GameObject g in list)
                     foreach (Component c in g.components.ToArray()) KillComponent(c, false);
-                foreach (GameObject g in list) { foreach (Component c in g.components) c.destroyed = true; g.destroyed = true; objects.Remove(g); }
+                foreach (GameObject g in list) { foreach (Component c in g.components) c.destroyed = true; g.destroyed = true; }
+                objects.RemoveAll(g => g.destroyed);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
             }
             else if (comp != null) { KillComponent(comp, true); comp.go.components.Remove(comp); }
@@ -299,7 +325,7 @@ namespace UnityEngine
                 if (parent != null) root.transform.SetParent(parent, false);
                 if (setPose) { root.transform.position = pos; root.transform.rotation = rot; }
             }
-            finally { quietDepth--; pending = outer; }
+            finally { quietDepth--; pending = outer; Dirty(); }
             if (assetDepth == 0)
             {
                 if (deferDepth > 0 || quietDepth > 0) outer.AddRange(made); else Activate(made);
@@ -358,7 +384,14 @@ namespace UnityEngine
             object m;
             if (map.TryGetValue(v, out m)) return m;
             Type t = v.GetType();
-            if (v is Delegate) return null;
+            if (v is Delegate)
+            {
+                // a delegate on a copied object is bound to its copy
+                Delegate r = null;
+                foreach (Delegate d in ((Delegate)v).GetInvocationList())
+                    r = Delegate.Combine(r, d.Target != null && map.TryGetValue(d.Target, out m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
+                return r;
+            }
             if (v is Object || t.IsValueType || v is string || v is Type) return v;
             if (t.IsArray && t.GetArrayRank() == 1)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): GameObject and Transform hierarchy.
+// Stand-in for the Unity engine (UnityEngine): GameObject and the Transform hierarchy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +8,9 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal List<Component> components = new List<Component>();
+        // live: in the scene with its lifecycle running (not an asset, not waiting for its scene build to end)
         internal bool activeSelfFlag = true, isAsset, keepOnLoad, live;
-        Transform _transform;
+        Transform tr;
         public string tag = "Untagged";
         public int layer;
 
@@ -17,31 +18,30 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            _transform = new Transform();
-            _transform.go = this;
-            _transform.awoken = true;
-            components.Add(_transform);
+            tr = new Transform();
+            tr.go = this;
+            tr.awoken = true;
+            components.Add(tr);
             EngineLoop.Register(this);
         }
-        public GameObject(string name, params Type[] types) : this(name) { foreach (Type t in types) AddComponent(t); }
 
-        public Transform transform { get { return _transform; } }
+        public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy
         {
             get
             {
-                for (Transform t = _transform; t != null; t = t.parentT) if (!t.go.activeSelfFlag) return false;
+                for (Transform t = tr; t != null; t = t.parentT) if (!t.go.activeSelfFlag) return false;
                 return !destroyed;
             }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string t) { return tag == t; }
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value) return;
             activeSelfFlag = value;
+            EngineLoop.Dirty();
             if (live) EngineLoop.SyncTree(this);
         }
 
@@ -58,11 +58,6 @@ namespace UnityEngine
         public Component GetComponent(Type t)
         {
             foreach (Component c in components) if (t.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
-        }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
             return null;
         }
         public T GetComponent<T>()
@@ -86,7 +81,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> r = new List<T>();
-            Collect(_transform, includeInactive, r);
+            Collect(tr, includeInactive, r);
             return r.ToArray();
         }
         static void Collect<T>(Transform t, bool inactive, List<T> r)
@@ -97,18 +92,12 @@ namespace UnityEngine
         }
         public T GetComponentInParent<T>()
         {
-            for (Transform t = _transform; t != null; t = t.parentT)
+            for (Transform t = tr; t != null; t = t.parentT)
             {
                 T c = t.go.GetComponent<T>();
                 if (c != null) return c;
             }
             return default(T);
-        }
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> r = new List<T>();
-            for (Transform t = _transform; t != null; t = t.parentT) r.AddRange(t.go.GetComponents<T>());
-            return r.ToArray();
         }
 
         public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
@@ -121,18 +110,15 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogWarning("SendMessage " + method + " has no receiver on " + name);
         }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (MonoBehaviour m in GetComponentsInChildren<MonoBehaviour>()) EngineLoop.Invoke(m, method, value, false);
-        }
 
+        // active scene objects only; "a/b" matches a path of names
         public static GameObject Find(string name)
         {
             string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject go in EngineLoop.Snapshot())
+            foreach (GameObject go in EngineLoop.objects)
             {
                 if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
-                Transform t = go._transform;
+                Transform t = go.tr;
                 bool ok = true;
                 for (int i = parts.Length - 2; i >= 0 && ok; i--) { t = t.parentT; ok = t != null && t.go.name == parts[i]; }
                 if (ok && (!name.StartsWith("/") || t.parentT == null)) return go;
@@ -142,16 +128,18 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            foreach (GameObject go in EngineLoop.Snapshot()) if (go.tag == tag && go.activeInHierarchy) return go;
+            foreach (GameObject go in EngineLoop.objects) if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             List<GameObject> r = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.Snapshot()) if (go.tag == tag && go.activeInHierarchy) r.Add(go);
+            foreach (GameObject go in EngineLoop.objects) if (go.tag == tag && go.activeInHierarchy) r.Add(go);
             return r.ToArray();
         }
     }
+
+    public enum Space { World, Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -163,49 +151,57 @@ namespace UnityEngine
         public Vector3 localPosition { get { return lpos; } set { lpos = value; } }
         public Quaternion localRotation { get { return lrot; } set { lrot = value.Normalized(); } }
         public Vector3 localScale { get { return lscale; } set { lscale = value; } }
-        public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); } }
+
+        // world pose in one pass up the parents
+        internal void World(out Vector3 p, out Quaternion r, out Vector3 s)
+        {
+            p = lpos; r = lrot; s = lscale;
+            for (Transform t = parentT; t != null; t = t.parentT)
+            {
+                p = t.lpos + t.lrot * Vector3.Scale(t.lscale, p);
+                r = t.lrot * r;
+                s = Vector3.Scale(t.lscale, s);
+            }
+        }
+        public Vector3 lossyScale { get { Vector3 p, s; Quaternion r; World(out p, out r, out s); return s; } }
         public Vector3 position
         {
-            get { return parentT == null ? lpos : parentT.TransformPoint(lpos); }
+            get { Vector3 p, s; Quaternion r; World(out p, out r, out s); return p; }
             set { lpos = parentT == null ? value : parentT.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
-            get { return parentT == null ? lrot : parentT.rotation * lrot; }
+            get { Quaternion r = lrot; for (Transform t = parentT; t != null; t = t.parentT) r = t.lrot * r; return r; }
             set { lrot = (parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value).Normalized(); }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int i) { return children[i]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this) return;
-            Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
+            Vector3 wp, ws; Quaternion wr;
+            World(out wp, out wr, out ws);
             if (parentT != null) parentT.children.Remove(this);
             parentT = p;
             if (p != null) p.children.Add(this);
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;
-                if (p != null) { Vector3 ps = p.lossyScale; lscale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z)); }
-                else lscale = ws;
+                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+                lscale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             }
+            EngineLoop.Dirty();
             if (go.live) EngineLoop.SyncTree(go);
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
 
         public Transform Find(string path)
         {
@@ -221,18 +217,15 @@ namespace UnityEngine
         }
         public Transform FindChild(string path) { return Find(path); }
 
-        public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
+            Vector3 wp, s; Quaternion r; World(out wp, out r, out s);
+            Vector3 v = Quaternion.Inverse(r) * (p - wp);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
         public void LookAt(Vector3 target, Vector3 worldUp)
         {
@@ -243,24 +236,9 @@ namespace UnityEngine
         public void Rotate(Vector3 euler, Space space)
         {
             Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) lrot = lrot * q; else rotation = q * rotation;
+            if (space == Space.Self) localRotation = lrot * q; else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space space)
-        {
-            if (space == Space.Self) lrot = lrot * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space space) { position += space == Space.Self ? rotation * t : t; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
+        public void Rotate(Vector3 axis, float angle) { localRotation = lrot * Quaternion.AngleAxis(angle, axis); }
     }
 }

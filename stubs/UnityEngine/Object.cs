@@ -10,7 +10,6 @@ namespace UnityEngine
         string _name = "";
         internal bool destroyed;
         public virtual string name { get { return _name; } set { _name = value; } }
-        public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -29,7 +28,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { if (!ReferenceEquals(obj, null)) EngineLoop.ScheduleDestroy(obj, t); }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
@@ -41,20 +39,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type t)
-        {
-            foreach (GameObject go in EngineLoop.Snapshot())
-                if (go.activeInHierarchy) { Component c = go.GetComponent(t); if (c != null) return c; }
-            return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<T> r = new List<T>();
-            foreach (GameObject go in EngineLoop.Snapshot())
-                if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T) r.Add((T)(object)c);
-            return r.ToArray();
-        }
     }
 
     public class ScriptableObject : Object
@@ -63,7 +47,6 @@ namespace UnityEngine
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
 
     public class Component : Object
     {
@@ -73,22 +56,18 @@ namespace UnityEngine
         public Transform transform { get { return go == null ? null : go.transform; } }
         public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type t) { return go.GetComponent(t); }
-        public Component GetComponent(string t) { return go.GetComponent(t); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
         public void SendMessage(string method) { go.SendMessage(method); }
         public void SendMessage(string method, object value) { go.SendMessage(method, value); }
         public void SendMessage(string method, object value, SendMessageOptions o) { go.SendMessage(method, value, o); }
         public void SendMessage(string method, SendMessageOptions o) { go.SendMessage(method, null, o); }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(method, value, o); }
         internal virtual void AfterClone(Component source, Dictionary<object, object> map) { }
     }
 
@@ -106,7 +85,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool started;
-        public static void print(object message) { Debug.Log(message); }
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
@@ -120,63 +98,28 @@ namespace UnityEngine
             EngineLoop.Advance(c);
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object r = EngineLoop.Invoke(this, methodName, value, true);
-            Coroutine c = StartCoroutine(r as IEnumerator);
-            if (c != null) c.methodName = methodName;
-            return c;
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in EngineLoop.coroutines) if (c.owner == this && c.root == routine) c.done = true;
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in EngineLoop.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in EngineLoop.coroutines) if (c.owner == this) c.done = true;
-        }
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Coroutine c = StartCoroutine(InvokeLater(methodName, time, repeatRate));
-            if (c != null) c.methodName = "__invoke:" + methodName;
-        }
-        public void CancelInvoke()
-        {
-            foreach (Coroutine c in EngineLoop.coroutines) if (c.owner == this && c.methodName != null && c.methodName.StartsWith("__invoke:")) c.done = true;
-        }
-        public void CancelInvoke(string methodName) { StopCoroutine("__invoke:" + methodName); }
-        IEnumerator InvokeLater(string m, float t, float rate)
-        {
-            if (t > 0) yield return new WaitForSeconds(t); else yield return null;
-            while (true)
-            {
-                EngineLoop.Invoke(this, m, null, false);
-                if (rate < 0) yield break;
-                yield return new WaitForSeconds(rate);
-            }
         }
     }
 
     public class YieldInstruction { }
     public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; } }
     public class WaitForEndOfFrame : YieldInstruction { }
     public class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Time, RealTime, EndOfFrame, Fixed, Routine, Operation }
+        internal enum Wait { Frame, Time, EndOfFrame, Fixed, Routine, Operation }
         internal MonoBehaviour owner;
         internal IEnumerator root;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal string methodName;
         internal bool done;
         internal Wait wait;
         internal int frame;
@@ -191,7 +134,6 @@ namespace UnityEngine
             switch (wait)
             {
                 case Wait.Time: return phase == Wait.Frame && Time.frameCount >= frame && Time.time >= until;
-                case Wait.RealTime: return phase == Wait.Frame && Time.frameCount >= frame && Time.realtimeSinceStartup >= until;
                 case Wait.Routine: return phase == Wait.Frame && Time.frameCount >= frame && (waitRoutine == null || waitRoutine.done);
                 case Wait.Operation: return phase == Wait.Frame && Time.frameCount >= frame && waitOp.isDone;
                 default: return wait == phase && Time.frameCount >= frame;

@@ -22,7 +22,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
         public Vector3 origin { get { return o; } set { o = value; } }
         public Vector3 direction { get { return d; } set { d = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return o + d * distance; }
     }
 
     public struct RaycastHit
@@ -31,11 +30,10 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
     [Flags]
     public enum RigidbodyConstraints
@@ -44,32 +42,13 @@ namespace UnityEngine
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
     }
 
-    public struct LayerMask
-    {
-        public int value;
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-        public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-    }
-
     public class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true, detectCollisions = true;
-        public float mass = 1f, drag, angularDrag = 0.05f;
+        public bool isKinematic;
         public Vector3 velocity, angularVelocity;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void AddForce(Vector3 f) { }
-        public void AddForce(Vector3 f, ForceMode mode) { }
-        public void Sleep() { }
-        public void WakeUp() { }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
     }
 
     public class Collider : Component
@@ -77,38 +56,28 @@ namespace UnityEngine
         public bool enabled = true, isTrigger;
         public Rigidbody attachedRigidbody { get { return go == null ? null : go.GetComponentInParent<Rigidbody>(); } }
         internal virtual Bounds Local() { return new Bounds(Vector3.zero, Vector3.zero); }
-        internal bool Sphere(out Vector3 c, out float r)
+        // world AABB, and the world sphere for a SphereCollider, from one pass up the transform hierarchy
+        internal bool Shape(out Bounds b, out Vector3 c, out float r)
         {
-            SphereCollider s = this as SphereCollider;
-            c = Vector3.zero; r = 0;
-            if (s == null) return false;
-            Vector3 ls = transform.lossyScale;
-            c = transform.TransformPoint(s.center);
-            r = s.radius * Math.Max(Math.Abs(ls.x), Math.Max(Math.Abs(ls.y), Math.Abs(ls.z)));
-            return true;
-        }
-        public Bounds bounds
-        {
-            get
+            Vector3 p, s; Quaternion q;
+            transform.World(out p, out q, out s);
+            Bounds l = Local();
+            c = p + q * Vector3.Scale(s, l.center);
+            SphereCollider sc = this as SphereCollider;
+            if (sc != null)
             {
-                Bounds l = Local();
-                Vector3 e = Vector3.Scale(l.extents, transform.lossyScale);
-                Quaternion q = transform.rotation;
-                Vector3 ax = q * new Vector3(e.x, 0, 0), ay = q * new Vector3(0, e.y, 0), az = q * new Vector3(0, 0, e.z);
-                Vector3 ext = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
-                return new Bounds(transform.TransformPoint(l.center), ext * 2f);
+                r = sc.radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+                b = new Bounds(c, Vector3.one * r * 2f);
+                return true;
             }
+            r = 0;
+            Vector3 e = Vector3.Scale(l.extents, s);
+            Vector3 ax = q * new Vector3(e.x, 0, 0), ay = q * new Vector3(0, e.y, 0), az = q * new Vector3(0, 0, e.z);
+            Vector3 ext = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+            b = new Bounds(c, ext * 2f);
+            return false;
         }
-        public Vector3 ClosestPoint(Vector3 p) { return bounds.ClosestPoint(p); }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
-        {
-            hit = new RaycastHit();
-            float d;
-            if (!Physics.Hit(this, ray.origin, ray.direction, 0f, out d) || d > maxDistance) return false;
-            hit = Physics.MakeHit(this, ray.origin, ray.direction, d);
-            return true;
-        }
+        public Bounds bounds { get { Bounds b; Vector3 c; float r; Shape(out b, out c, out r); return b; } }
     }
 
     public class BoxCollider : Collider
@@ -136,21 +105,20 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
+    struct Pair : IEquatable<Pair>
     {
-        public bool convex;
-        internal override Bounds Local() { return new Bounds(Vector3.zero, Vector3.one); }
+        public Collider Key, Value;
+        public Pair(Collider k, Collider v) { Key = k; Value = v; }
+        public bool Equals(Pair o) { return ReferenceEquals(Key, o.Key) && ReferenceEquals(Value, o.Value); }
+        public override int GetHashCode() { return Key.GetHashCode() * 31 + Value.GetHashCode(); }
     }
 
     public static class Physics
     {
         public static bool queriesHitTriggers = true;
         public const int DefaultRaycastLayers = ~4;
-        public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 4;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-        static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+        static HashSet<Pair> touching = new HashSet<Pair>();
         internal static void ResetAll() { touching.Clear(); queriesHitTriggers = true; }
 
         static bool Usable(Collider c) { return c.enabled && !c.destroyed && c.go != null && c.go.live && c.go.activeInHierarchy; }
@@ -162,42 +130,41 @@ namespace UnityEngine
             return r;
         }
 
-        internal static bool Overlap(Collider a, Collider b)
-        {
-            Vector3 ca, cb; float ra, rb;
-            bool sa = a.Sphere(out ca, out ra), sb = b.Sphere(out cb, out rb);
-            if (sa && sb) return (ca - cb).sqrMagnitude <= (ra + rb) * (ra + rb);
-            if (sa) return (b.bounds.ClosestPoint(ca) - ca).sqrMagnitude <= ra * ra;
-            if (sb) return (a.bounds.ClosestPoint(cb) - cb).sqrMagnitude <= rb * rb;
-            return a.bounds.Intersects(b.bounds);
-        }
-
         // trigger enter/stay/exit by overlap, once a frame
         internal static void Tick()
         {
             List<Collider> all = All();
-            HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
-            for (int i = 0; i < all.Count; i++)
-                for (int j = i + 1; j < all.Count; j++)
+            int n = all.Count;
+            Bounds[] bs = new Bounds[n];
+            Vector3[] sc = new Vector3[n];
+            float[] sr = new float[n];
+            bool[] sp = new bool[n];
+            for (int i = 0; i < n; i++) sp[i] = all[i].Shape(out bs[i], out sc[i], out sr[i]);
+            HashSet<Pair> now = new HashSet<Pair>();
+            for (int i = 0; i < n; i++)
+                for (int j = i + 1; j < n; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if (!a.isTrigger && !b.isTrigger) continue;
+                    if ((!a.isTrigger && !b.isTrigger) || !bs[i].Intersects(bs[j])) continue;
+                    if (sp[i] && sp[j] ? (sc[i] - sc[j]).sqrMagnitude > (sr[i] + sr[j]) * (sr[i] + sr[j])
+                        : sp[i] ? (bs[j].ClosestPoint(sc[i]) - sc[i]).sqrMagnitude > sr[i] * sr[i]
+                        : sp[j] && (bs[i].ClosestPoint(sc[j]) - sc[j]).sqrMagnitude > sr[j] * sr[j]) continue;
                     if (a.go == b.go || a.transform.IsChildOf(b.transform) || b.transform.IsChildOf(a.transform)) continue;
                     Rigidbody ra = a.attachedRigidbody;
-                    if ((ra != null && ra == b.attachedRigidbody) || !Overlap(a, b)) continue;
-                    KeyValuePair<Collider, Collider> p = new KeyValuePair<Collider, Collider>(a, b), q = new KeyValuePair<Collider, Collider>(b, a);
+                    if (ra != null && ra == b.attachedRigidbody) continue;
+                    Pair p = new Pair(a, b), q = new Pair(b, a);
                     if (touching.Contains(q)) p = q;
                     now.Add(p);
                 }
-            List<KeyValuePair<Collider, Collider>> old = new List<KeyValuePair<Collider, Collider>>(touching);
+            HashSet<Pair> old = touching;
             touching = now;
-            foreach (KeyValuePair<Collider, Collider> p in old)
+            foreach (Pair p in new List<Pair>(old))
                 if (!now.Contains(p) && Usable(p.Key) && Usable(p.Value)) Pair(p, "OnTriggerExit");
-            foreach (KeyValuePair<Collider, Collider> p in now)
+            foreach (Pair p in new List<Pair>(now))
                 if (Usable(p.Key) && Usable(p.Value)) Pair(p, old.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");
         }
 
-        static void Pair(KeyValuePair<Collider, Collider> p, string message) { Notify(p.Key, p.Value, message); Notify(p.Value, p.Key, message); }
+        static void Pair(Pair p, string message) { Notify(p.Key, p.Value, message); Notify(p.Value, p.Key, message); }
 
         static void Notify(Collider self, Collider other, string message)
         {
@@ -219,7 +186,8 @@ namespace UnityEngine
         {
             dist = 0;
             Vector3 cs; float rs;
-            if (c.Sphere(out cs, out rs))
+            Bounds bb;
+            if (c.Shape(out bb, out cs, out rs))
             {
                 float r = rs + radius;
                 Vector3 m = o - cs;
@@ -230,7 +198,6 @@ namespace UnityEngine
                 dist = Math.Max(0f, -b - (float)Math.Sqrt(disc));
                 return true;
             }
-            Bounds bb = c.bounds;
             bb.extents += Vector3.one * radius;
             if (bb.Contains(o)) return false;
             float tmin = 0f, tmax = float.MaxValue;
@@ -270,28 +237,11 @@ namespace UnityEngine
             return hit.collider != null;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-        { RaycastHit h; return Cast(origin, 0, direction, out h, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { RaycastHit h; return Cast(origin, 0, direction, out h, maxDistance, layerMask, q); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         { return Cast(origin, 0, direction, out hit, maxDistance, layerMask, q); }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         { return Cast(ray.origin, 0, ray.direction, out hit, maxDistance, layerMask, q); }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { RaycastHit h; return Cast(ray.origin, 0, ray.direction, out h, maxDistance, layerMask, q); }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { return Cast(origin, radius, direction, out hit, maxDistance, layerMask, q); }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         { return Cast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, q); }
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        { RaycastHit h; return Cast(start, 0, end - start, out h, (end - start).magnitude, layerMask, QueryTriggerInteraction.UseGlobal); }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            List<Collider> r = new List<Collider>();
-            foreach (Collider c in All())
-                if ((layerMask & (1 << c.go.layer)) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) r.Add(c);
-            return r.ToArray();
-        }
     }
 }

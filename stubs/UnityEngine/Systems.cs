@@ -1,36 +1,26 @@
 // Stand-in for the Unity engine (UnityEngine): Time, Debug, Input, Event, Screen, Application, PlayerPrefs, Resources.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
 {
     public static class Time
     {
-        public static float deltaTime, unscaledDeltaTime, time, unscaledTime, realtimeSinceStartup;
-        public static float timeScale = 1f, fixedDeltaTime = 0.02f;
+        public static float deltaTime, unscaledDeltaTime, time, unscaledTime, realtimeSinceStartup, timeScale = 1f;
         public static int frameCount;
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         internal static void ResetAll() { deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0; timeScale = 1; frameCount = 0; }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void Break() { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Input
@@ -38,26 +28,24 @@ namespace UnityEngine
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static Dictionary<string, float> axes = new Dictionary<string, float>();
         static List<Event> events = new List<Event>();
-        public static Vector3 mousePosition;
-        public static int touchCount { get { return 0; } }
 
-        // host-facing (not Unity API)
+        // not Unity API: the host feeds keys (mouse buttons are KeyCode.Mouse0..2) and axes
         public static void Press(KeyCode k)
         {
             held.Add(k); down.Add(k);
-            if (k < KeyCode.Mouse0)
-                events.Add(new Event { type = EventType.KeyDown, keyCode = k, shift = held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift) });
+            if (k < KeyCode.Mouse0) events.Add(new Event { type = EventType.KeyDown, keyCode = k, shift = Shift });
         }
         public static void Release(KeyCode k)
         {
             held.Remove(k); up.Add(k);
-            if (k < KeyCode.Mouse0) events.Add(new Event { type = EventType.KeyUp, keyCode = k });
+            if (k < KeyCode.Mouse0) events.Add(new Event { type = EventType.KeyUp, keyCode = k, shift = Shift });
         }
         public static void SetAxis(string name, float v) { axes[name] = v; }
 
+        internal static bool Shift { get { return held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift); } }
         internal static List<Event> TakeEvents() { List<Event> r = events; events = new List<Event>(); return r; }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
-        internal static void ResetAll() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); events.Clear(); mousePosition = Vector3.zero; }
+        internal static void ResetAll() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); events.Clear(); }
 
         public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
@@ -66,105 +54,57 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
         public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return GetAxis(name); }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
+    public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7 }
 
+    // Event.current is set only while OnGUI runs: one Repaint event a frame, plus one per key pressed or released
     public class Event
     {
         public static Event current;
         public EventType type;
         public KeyCode keyCode;
         public bool shift;
-        public char character;
         public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-        public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag; } }
-        public void Use() { }
     }
 
     public static class Screen
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
-        public static float dpi { get { return 96f; } }
-        public static int sleepTimeout;
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-
-    public static class RenderSettings
-    {
-        public static float ambientIntensity = 1f;
-        public static Color ambientLight = Color.gray;
-        public static bool fog;
-    }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public static class RenderSettings { public static float ambientIntensity = 1f; }
 
     public class AsyncOperation : YieldInstruction
     {
         internal int level = -1, frames;
         public bool isDone;
         public float progress;
-        public bool allowSceneActivation = true;
-        public int priority;
         internal void Tick()
         {
             if (isDone) return;
-            frames++;
-            progress = frames == 1 ? 0.5f : 0.9f;
-            if (frames >= 3 && allowSceneActivation)
-            {
-                if (level >= 0) EngineLoop.LoadScene(level);
-                progress = 1f;
-                isDone = true;
-            }
+            progress = 0.9f;
+            if (++frames < 2) return;
+            if (level >= 0) EngineLoop.LoadScene(level);
+            progress = 1f;
+            isDone = true;
         }
     }
 
     public static class Application
     {
         public static int loadedLevel;
-        public static int targetFrameRate = -1;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static string version { get { return "1.0"; } }
-        public static string persistentDataPath { get { return Directory.GetCurrentDirectory(); } }
         public static SystemLanguage systemLanguage
         {
             get
             {
-                string n = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-                string e = System.Globalization.CultureInfo.CurrentUICulture.EnglishName;
-                switch (n)
-                {
-                    case "en": return SystemLanguage.English;
-                    case "ru": return SystemLanguage.Russian;
-                    case "fr": return SystemLanguage.French;
-                    case "de": return SystemLanguage.German;
-                    case "es": return SystemLanguage.Spanish;
-                    case "it": return SystemLanguage.Italian;
-                    case "pt": return SystemLanguage.Portuguese;
-                    case "ja": return SystemLanguage.Japanese;
-                    case "ko": return SystemLanguage.Korean;
-                    case "zh": return e.Contains("Traditional") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
-                    case "uk": return SystemLanguage.Ukrainian;
-                    case "pl": return SystemLanguage.Polish;
-                    case "tr": return SystemLanguage.Turkish;
-                    case "nl": return SystemLanguage.Dutch;
-                    case "sv": return SystemLanguage.Swedish;
-                    case "cs": return SystemLanguage.Czech;
-                    case "ar": return SystemLanguage.Arabic;
-                    case "iv": return SystemLanguage.English;
-                    default:
-                        SystemLanguage l;
-                        return Enum.TryParse(e.Split(' ')[0], out l) ? l : SystemLanguage.Unknown;
-                }
+                CultureInfo c = CultureInfo.CurrentUICulture;
+                if (c.TwoLetterISOLanguageName == "zh") return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                if (c.TwoLetterISOLanguageName == "iv") return SystemLanguage.English;
+                SystemLanguage l;
+                return Enum.TryParse(c.EnglishName.Split(' ')[0], out l) ? l : SystemLanguage.Unknown;
             }
         }
         public static AsyncOperation LoadLevelAsync(int index)
@@ -173,7 +113,6 @@ namespace UnityEngine
             EngineLoop.operations.Add(op);
             return op;
         }
-        public static void LoadLevel(int index) { LoadLevelAsync(index); }
         public static void OpenURL(string url) { Console.Out.WriteLine("Application.OpenURL " + url); }
         public static void Quit() { Console.Out.WriteLine("Application.Quit"); EngineLoop.QuitRequested = true; }
     }
@@ -197,7 +136,7 @@ namespace UnityEngine
         static Data data;
         static string path;
 
-        // not Unity API: where the prefs are kept (env SCHOOLGAME_PREFS or ./playerprefs.json); setting it reloads
+        // not Unity API: the JSON file the prefs live in (env SCHOOLGAME_PREFS, else ./playerprefs.json); setting it reloads
         public static string FilePath
         {
             get
@@ -215,10 +154,7 @@ namespace UnityEngine
         internal static void Load()
         {
             data = null;
-            try
-            {
-                if (File.Exists(FilePath)) data = System.Text.Json.JsonSerializer.Deserialize<Data>(File.ReadAllText(FilePath));
-            }
+            try { if (File.Exists(FilePath)) data = System.Text.Json.JsonSerializer.Deserialize<Data>(File.ReadAllText(FilePath)); }
             catch (Exception e) { Debug.LogWarning("PlayerPrefs: cannot read " + FilePath + ": " + e.Message); }
             if (data == null) data = new Data();
             if (data.ints == null) data.ints = new Dictionary<string, int>();
@@ -227,6 +163,7 @@ namespace UnityEngine
         }
         static Data D { get { if (data == null) Load(); return data; } }
 
+        // every change is written at once, so progress survives any exit
         public static void Save()
         {
             try { File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(D)); }
@@ -240,23 +177,18 @@ namespace UnityEngine
         public static float GetFloat(string key, float def = 0f) { float v; return D.floats.TryGetValue(key, out v) ? v : def; }
         public static string GetString(string key, string def = "") { string v; return D.strings.TryGetValue(key, out v) ? v : def; }
         public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
         public static void DeleteAll() { D.ints.Clear(); D.floats.Clear(); D.strings.Clear(); Save(); }
     }
 
     public class TextAsset : Object
     {
-        byte[] data;
-        public TextAsset() { data = new byte[0]; }
+        byte[] data = new byte[0];
+        public TextAsset() { }
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text
         {
-            get
-            {
-                string s = System.Text.Encoding.UTF8.GetString(data);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
+            get { string s = System.Text.Encoding.UTF8.GetString(data); return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s; }
         }
         public byte[] bytes { get { return data; } }
     }
@@ -267,33 +199,32 @@ namespace UnityEngine
         static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
-        // not Unity API: the host registers prefabs built in code; built lazily, in asset mode, once
-        public static void RegisterPrefab(string path, Func<GameObject> build) { builders[Norm(path)] = build; prefabs.Remove(Norm(path)); }
+        // not Unity API: the host registers prefabs built in code; each is built lazily, once, in asset mode
+        public static void RegisterPrefab(string path, Func<GameObject> build) { path = Norm(path); builders[path] = build; prefabs.Remove(path); }
         internal static void Clear() { builders.Clear(); prefabs.Clear(); assets.Clear(); }
         static string Norm(string p) { return p.Replace('\\', '/').Trim('/'); }
 
         static GameObject Prefab(string path)
         {
             GameObject go;
-            if (prefabs.TryGetValue(path, out go)) return go;
             Func<GameObject> b;
+            if (prefabs.TryGetValue(path, out go)) return go;
             if (!builders.TryGetValue(path, out b)) return null;
-            go = EngineLoop.AsAsset(b);
-            prefabs[path] = go;
-            return go;
+            return prefabs[path] = EngineLoop.AsAsset(b);
         }
 
+        // <AppContext.BaseDirectory>/Assets/Resources/<path>.xml|txt|json|bytes
         static TextAsset Text(string path)
         {
-            string baseDir = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
-            foreach (string ext in new[] { ".xml", ".txt", ".json", ".bytes", ".csv" })
+            foreach (string ext in new[] { ".xml", ".txt", ".json", ".bytes" })
             {
-                string f = Path.Combine(baseDir, path + ext);
+                string f = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", path + ext);
                 if (File.Exists(f)) return new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileName(path) };
             }
             return null;
         }
 
+        // a blank asset named after the path, the same one each time
         static Object Placeholder(string path, Type t)
         {
             string key = t.FullName + ":" + path;
@@ -307,14 +238,14 @@ namespace UnityEngine
             return o;
         }
 
+        // untyped: a registered prefab, a text file, or a placeholder guessed from the folder (sounds, materials, icons)
         public static Object Load(string path)
         {
             path = Norm(path);
-            Object o = Prefab(path);
-            if (o == null) o = Text(path);
+            Object o = Prefab(path) ?? (Object)Text(path);
             if (o != null) return o;
             string p = path.ToLowerInvariant();
-            if (p.StartsWith("voices/") || p.StartsWith("sounds/") || p.StartsWith("music/") || p.StartsWith("audio/")) return Placeholder(path, typeof(AudioClip));
+            if (p.StartsWith("voices/") || p.StartsWith("sounds/") || p.StartsWith("music/")) return Placeholder(path, typeof(AudioClip));
             if (p.Contains("material")) return Placeholder(path, typeof(Material));
             if (p.Contains("icon") || p.Contains("portrait") || p.Contains("texture")) return Placeholder(path, typeof(Texture2D));
             return null;
@@ -322,12 +253,14 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             path = Norm(path);
-            if (type == typeof(GameObject) || type == typeof(Object)) return type == typeof(Object) ? Load(path) : Prefab(path);
+            if (type == typeof(Object)) return Load(path);
+            if (type == typeof(GameObject)) return Prefab(path);
             if (type == typeof(TextAsset)) return Text(path);
             if (typeof(Component).IsAssignableFrom(type)) { GameObject g = Prefab(path); return g == null ? null : g.GetComponent(type); }
             return Placeholder(path, type == typeof(Texture) ? typeof(Texture2D) : type);
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        // registered prefabs directly inside the folder, by path order
         public static T[] LoadAll<T>(string folder) where T : Object
         {
             folder = Norm(folder);
@@ -344,24 +277,20 @@ namespace UnityEngine
             }
             return r.ToArray();
         }
-        public static Object[] LoadAll(string folder) { return LoadAll<GameObject>(folder); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1 }; }
-        public static void UnloadAsset(Object o) { }
     }
 }
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok }
 
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string name) { return CustomEvent(name, null); }
         public static AnalyticsResult CustomEvent(string name, IDictionary<string, object> data)
         {
             List<string> parts = new List<string>();
             if (data != null) foreach (KeyValuePair<string, object> kv in data) parts.Add(kv.Key + "=" + kv.Value);
-            Console.Out.WriteLine("[Analytics] " + name + " {" + string.Join(",", parts.ToArray()) + "}");
+            Console.Out.WriteLine("[Analytics] " + name + " {" + string.Join(",", parts) + "}");
             return AnalyticsResult.Ok;
         }
     }

@@ -100,7 +100,7 @@ public class ScreenController : MonoBehaviour
 
     public ExamScreen GetExamScreen()
     {
-        return examScreen.GetComponent<ExamScreen>();
+        return examScreen == null ? null : examScreen.GetComponent<ExamScreen>();
     }
 
     private void Update()

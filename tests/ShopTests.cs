@@ -1,0 +1,57 @@
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+// The shop and the full-game unlock: coins, owned items, and billing that answers unpaid.
+public class ShopTests
+{
+    [Fact]
+    public void BuyingTakesCoinsAndTheItemStaysOwnedAfterARestart()
+    {
+        string folder = HostRun.NewFolder();
+        string output = HostRun.Play(folder, "click CustomizeButton", "click ShopItem-30", "click ShopBuyButton", "look",
+            "click DialogButton1", "click AdsButton", "click CustomizeButton", "click ShopItem-30", "click ShopBuyButton", "look");
+        Assert.Contains("label DialogScreenText: Not enough coins.", output);
+        Assert.Contains("label CoinsLabel: 10", output);
+        Assert.Contains("[Firebase] ItemBought ItemIndex=30", output);
+
+        output = HostRun.Play(folder, "click CustomizeButton", "click ShopItem-30", "look");
+        Assert.Contains("label CoinsLabel: 10", output);
+        Assert.DoesNotContain("label BuyPriceLabel: 40", output);
+    }
+
+    [Fact]
+    public void CompleteGameItemsCannotBeBought()
+    {
+        string output = HostRun.Play(HostRun.NewFolder(), "click CustomizeButton", "click ShopItem-13", "look");
+        Assert.Contains("label BuyCenterLabel: Finish the game to unlock", output);
+        Assert.Contains("disabled: ContinueButton, ShopBuyButton", output);
+    }
+
+    [Fact]
+    public void UnpaidUnlockLeavesChaptersSixToNineLocked()
+    {
+        string folder = HostRun.NewFolder();
+        string output = HostRun.Play(folder, "click CustomizeButton", "click ShopItem-4", "click ShopBuyButton",
+            "click CustomizeButton", "click NewGameButton", "click BuyUnlockButton", "look");
+        Assert.Contains("purchase failed", output);
+        Assert.Contains("BuyUnlockButton", output);
+        Assert.DoesNotContain("6/Label", output);
+
+        output = HostRun.Play(folder, "click NewGameButton", "look");
+        Assert.DoesNotContain("6/Label", output);
+    }
+
+    [Fact]
+    public void BoughtUnlockOpensChaptersSixToNine()
+    {
+        PlayerPrefs.FilePath = System.IO.Path.Combine(HostRun.NewFolder(), "playerprefs.json");
+        Game.Boot();
+        GoogleIAB.ApproveNextPurchaseForTest();
+        Game.Execute("click NewGameButton");
+        Game.Execute("click BuyUnlockButton");
+        string output = Game.Execute("look");
+        Assert.Contains("label 9/Label: Chapter 9", output);
+        Assert.False(Account.IsAdsEnabled);
+    }
+}
