@@ -100,6 +100,10 @@ public static class Game
                 Need(a, 2, "wait <seconds>");
                 { float s = Num(a[1]); EngineLoop.Run(s, FrameTime); Out("waited " + s.ToString(CultureInfo.InvariantCulture) + " s"); }
                 break;
+            case "walk":
+                Need(a, 2, "walk <name or tag>");
+                Walk(Rest(a, 1));
+                break;
             case "look":
                 Look();
                 break;
@@ -109,7 +113,7 @@ public static class Game
             case "help":
                 Out("commands: click <name|path>[#n], key <KeyCode>, hold <KeyCode>, release <KeyCode>, touch <name> <x> <y>,");
                 Out("  drag <name> <x> <y>, untouch <name>, select <popup> <item>, set <scroll bar> <0..1>, wait <seconds>,");
-                Out("  look, where, quit");
+                Out("  walk <name or tag>, look, where, quit");
                 break;
             case "quit":
             case "exit":
@@ -156,6 +160,59 @@ public static class Game
         else UICamera.Press(go, false, pos);
         Frames(1);
         Out(cmd + " " + go.name + " at " + (int)pos.x + "," + (int)pos.y);
+    }
+
+    // Steers the joystick as a player would, toward the named object (or the nearest one with that tag,
+    // or an NPC by the name it shows), taking the stairwell between floors, until she stands beside it.
+    static void Walk(string spec)
+    {
+        GameObject player = GameObject.FindWithTag("Player");
+        GameObject stick = FindTarget("Joystick");
+        if (player == null || stick == null) return;
+        Vector2 centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+        UICamera.Press(stick, true, centre);
+        float time = 0;
+        GameObject target = null;
+        float floor = float.NaN;
+        bool onLanding = false;
+        while (time < 120)
+        {
+            target = WalkTarget(spec, player);
+            if (target == null) break;
+            Vector3 from = player.transform.position, to = target.transform.position;
+            Vector2 d = new Vector2(to.x - from.x, to.z - from.z);
+            if (Mathf.Abs(to.y - from.y) > 6)
+            {
+                // the stairwell: its landing first, then a step into the flight up or down
+                if (floor != from.y) { floor = from.y; onLanding = false; }
+                Vector2 landing = new Vector2(-23 - from.x, -from.z);
+                if (landing.magnitude < 0.6f) onLanding = true;
+                d = onLanding ? new Vector2(-25 - from.x, (to.y > from.y ? 2.2f : -2.2f) - from.z) : landing;
+            }
+            else if (d.magnitude < 1.2f) break;
+            Transform cam = player.GetComponent<PlayerController>().cameraMobile.transform;
+            Vector2 forward = new Vector2(cam.forward.x, cam.forward.z).normalized, right = new Vector2(cam.right.x, cam.right.z).normalized;
+            Vector2 dir = new Vector2(Vector2.Dot(d, right), Vector2.Dot(d, forward)).normalized;
+            UICamera.Drag(stick, centre + dir * 200);
+            Frames(1);
+            time += FrameTime;
+        }
+        UICamera.Press(stick, false, centre);
+        Frames(1);
+        Out(target == null ? "nothing to walk to: " + spec : (time >= 120 ? "still walking to " : "walked to ") + target.name);
+    }
+
+    static GameObject WalkTarget(string spec, GameObject player)
+    {
+        GameObject best = null;
+        foreach (GameObject go in Active())
+        {
+            bool named = go.name == spec || (go.GetComponent<NpcController>() != null && go.name.EndsWith(")" + spec));
+            bool tagged = go.tag == spec && go.transform.parent == null;
+            if (go != player && (named || tagged) && (best == null || Vector3.Distance(go.transform.position, player.transform.position)
+                < Vector3.Distance(best.transform.position, player.transform.position))) best = go;
+        }
+        return best;
     }
 
     static void Select(string spec, string item)

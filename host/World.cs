@@ -148,23 +148,11 @@ public static partial class World
         sc.audioMixer.name = "MasterMixer";
     }
 
-    // Main Camera (tagged MainCamera) with the FancyCamera that follows the player, the TweenPosition that
-    // TouchCamera reads, the ambient occlusion effect InitLevel0 switches off; and the "TouchCamera" object
-    // whose drags turn the camera.
-    static Camera BuildCameras(Vector3 pos, float rotY)
+    // The "TouchCamera" object whose drags turn the camera. (The Main Camera itself is the player's
+    // "cameraMobile" child: FancyCamera unparents it at start.)
+    static void BuildTouchCamera()
     {
-        GameObject go = Node("Main Camera", null, pos, rotY, "MainCamera");
-        go.transform.rotation = Quaternion.Euler(15, rotY, 0);
-        Camera cam = go.AddComponent<Camera>();
-        go.AddComponent<AudioListener>();
-        TweenPosition tp = go.AddComponent<TweenPosition>();
-        tp.enabled = false;
-        tp.from = tp.to = pos;
-        go.AddComponent<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion>();
-        FancyCamera fancy = go.AddComponent<FancyCamera>();
-        fancy.cam = cam;
         Node("TouchCamera", null, 0, 0, 0).AddComponent<TouchCamera>();
-        return cam;
     }
 
     public static void BuildHomeScene()
@@ -176,23 +164,8 @@ public static partial class World
 
     public static void BuildSchoolScene()
     {
-        BuildGameController(School.Waypoints).gameObject.AddComponent<WorldDayEnd>();
+        BuildGameController(School.Waypoints);
         BuildSoundController();
         School.Build();
-    }
-}
-
-// The school closes: once the day's last step (dayEnd) has run its time, the day is over
-// (GameController.DayEnd, which nothing in the scripts calls: the original scene's clock did).
-public class WorldDayEnd : MonoBehaviour
-{
-    void Start()
-    {
-        GameController gc = GetComponent<GameController>();
-        gc.OnDayScheduleChanged += s =>
-        {
-            if (s == GameController.DaySchedule.dayEnd)
-                StartCoroutine(Actions.DelayCall(() => SendMessage("DayEnd"), gc.dayScheduleDurations[(int)s]));
-        };
     }
 }

@@ -27,4 +27,56 @@ public static partial class World
             return c;
         }
     }
+
+    // The player's body animations, as far as the scripts look at them: PlayerController only turns her in
+    // the idle and walking states, so the one-off clips it plays (sitting, kissing, carrying, pushing) go
+    // back to "Idle" when they are over (and their bool, if any, is off).
+    internal static class Body
+    {
+        public static readonly RuntimeAnimatorController Player = Graph("PlayerBody");
+
+        public static RuntimeAnimatorController Graph(string name)
+        {
+            RuntimeAnimatorController c = new RuntimeAnimatorController { name = name };
+            c.AddState("Idle");
+            c.AddState("Sit", Clip(1, "SitDrink", "SitRead", "Sit"));
+            c.AddState("SitDesk", Clip(1, "SitDesk"));
+            c.AddState("Kiss", Clip(3, "Kiss"));
+            c.AddState("StartCarry", Clip(4.8f));
+            c.AddState("StopCarry", Clip(2));
+            c.AddState("PushOffRoof", Clip(4));
+            c.AddState("Idle Tiger", Clip(0.5f, "IsTigerIdle"));
+            return c;
+        }
+
+        static WorldBodyClip Clip(float seconds, params string[] holdWhile)
+        {
+            WorldBodyClip b = ScriptableObject.CreateInstance<WorldBodyClip>();
+            b.seconds = seconds;
+            b.holdWhile = holdWhile;
+            return b;
+        }
+    }
+}
+
+// A one-off body clip: plays for its time (real seconds), stays while one of its bools is on, then
+// the body goes back to "Idle".
+public class WorldBodyClip : StateMachineBehaviour
+{
+    public float seconds = 1;
+    public string[] holdWhile = new string[0];
+    float elapsed;
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        elapsed = 0;
+    }
+
+    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        elapsed += Time.deltaTime;
+        if (elapsed < seconds) return;
+        foreach (string b in holdWhile) if (animator.GetBool(b)) return;
+        animator.Play("Idle");
+    }
 }

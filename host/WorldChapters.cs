@@ -16,6 +16,7 @@ public static partial class World
             }
             Resources.RegisterPrefab("LevelObjects/Level4/Nightmare2", BuildNightmare2Objects);
             Resources.RegisterPrefab("LevelObjects/Level5/Rain", BuildRain);
+            Resources.RegisterPrefab("LevelObjects/Level2/EastereggChair", BuildEastereggChair);
         }
 
         // chapters: 0 home; odd = school days (kill the rival, hide the body, confess);
@@ -57,7 +58,7 @@ public static partial class World
                     go.AddComponent<ConfessChapter3>();
                     break;
                 case 6:
-                    go.AddComponent<InitLevel6>().malePlayerController = new RuntimeAnimatorController { name = "PlayerMale" };
+                    go.AddComponent<InitLevel6>().malePlayerController = Body.Graph("PlayerMale");
                     go.AddComponent<ConditionsControllerNightmare3>().targetID = 0;
                     go.AddComponent<QuestKiss>();
                     break;
@@ -103,15 +104,35 @@ public static partial class World
         static GameObject BuildNightmare2Objects()
         {
             GameObject go = new GameObject("Nightmare2");
-            Point("CameraAnchor-1", go, 4, 3, 30, 150).localRotation = Quaternion.Euler(20, 150, 0);
-            Point("CameraAnchor-2", go, -4, 2.5f, 20, 30).localRotation = Quaternion.Euler(15, 30, 0);
-            Point("CameraAnchor-3", go, 0, 3, 16, 0).localRotation = Quaternion.Euler(15, 0, 0);
-            Point("TeacherPosition", go, 0, 0, 22, 0);
-            Point("VictimPosition1", go, 6.2f, 0, 31.5f, 180);
-            Point("VictimPosition2", go, 0, 0, 25, 180);
+            // the katana lies by the gym (6.2, 0, 33.7): the victim stands there when she takes it; then
+            // the dream cuts to the sports ground, the teacher facing the victim, far from the staff room
+            Point("CameraAnchor-1", go, 2, 2.5f, 31, 60).localRotation = Quaternion.Euler(15, 60, 0);
+            Point("VictimPosition1", go, 6.2f, 0, 36.5f, 180);
+            Point("TeacherPosition", go, -40, 0, 44, 0);
+            Point("VictimPosition2", go, -40, 0, 47, 180);
+            Point("CameraAnchor-2", go, -43, 2.5f, 42, 35).localRotation = Quaternion.Euler(15, 35, 0);
+            Point("CameraAnchor-3", go, -40, 3, 39, 0).localRotation = Quaternion.Euler(20, 0, 0);
             Point("RoofWaypoint", go, 0, Floors[3], 25);
-            Point("StadiumWaypoint", go, -60, 0, 40);
+            Point("StadiumWaypoint", go, -80, 0, 60);
             Point("GateWaypoint", go, 0, 0, -40);
+            return go;
+        }
+
+        // Nightmare 1 (chapter 2): a chair rocking by itself in the empty classroom, creaking, until the
+        // player comes close (Level2EastereggChair)
+        static GameObject BuildEastereggChair()
+        {
+            GameObject go = new GameObject("EastereggChair");
+            go.transform.position = new Vector3(-8, 0, 16);
+            Box(go, 3, 3, 3);
+            Level2EastereggChair egg = go.AddComponent<Level2EastereggChair>();
+            egg.chair = Node("chair", go, 0, 0, 0.8f);
+            TweenRotation rock = egg.chair.AddComponent<TweenRotation>();
+            rock.from = new Vector3(-8, 0, 0);
+            rock.to = new Vector3(8, 0, 0);
+            rock.duration = 1.2f;
+            rock.style = UITweener.Style.PingPong;
+            SoundChild(go, "creak", "Sounds/ambient/chair_creak", true).Play();
             return go;
         }
 

@@ -9,7 +9,7 @@ public static partial class World
     {
         public static void Build()
         {
-            BuildCameras(new Vector3(33.5f, -2f, -47f), 150);
+            BuildTouchCamera();
             Light sun = Lamp("Mobile Directional light", null, new Color(0.964705f, 0.956862f, 0.894117f));
             sun.transform.position = new Vector3(40, 5, -52);
 

@@ -97,8 +97,8 @@ public static partial class World
         Node("CameraAnchorTalkRight", go, 1.6f, 1.8f, 2.2f, -145);
         Node("CameraAnchorTalkLeft", go, -1.6f, 1.8f, 2.2f, 145);
         pc.headIkTarget = Node("headIkTarget", go, 0, 1.6f, 1.5f).transform;
-        pc.cameraMobile = Node("CameraMobile", go, 0, 0, 0);
-        pc.cameraPc = Inactive(Node("CameraPc", go, 0, 0, 0));
+        pc.cameraMobile = MainCamera(go);
+        pc.cameraPc = Inactive(Node("CameraPc", go, 0, 3, -6));
 
         GameObject hearing = Node("PlayerHearing", go, 0, 1, 0);
         hearing.layer = 2;
@@ -109,6 +109,22 @@ public static partial class World
         Voice(go);
         pc.characterWear = new GameObject[WearCount];
         for (int i = 0; i < WearCount; i++) pc.characterWear[i] = Wear(go, i, true, null);
+        return go;
+    }
+
+    // The Main Camera (tag MainCamera) comes with the player, as PlayerController's cameraMobile: the
+    // FancyCamera that follows her (it leaves the player at start), the TweenPosition TouchCamera reads, the
+    // ambient occlusion InitLevel0 switches off. PlayerController.Awake activates it.
+    static GameObject MainCamera(GameObject player)
+    {
+        GameObject go = Inactive(Node("Main Camera", player, 0, 3, -6, 0, "MainCamera"));
+        go.transform.localRotation = Quaternion.Euler(15, 0, 0);
+        Camera cam = go.AddComponent<Camera>();
+        go.AddComponent<AudioListener>();
+        TweenPosition tp = go.AddComponent<TweenPosition>();
+        tp.enabled = false;
+        go.AddComponent<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientOcclusion>();
+        go.AddComponent<FancyCamera>().cam = cam;
         return go;
     }
 
@@ -177,7 +193,7 @@ public static partial class World
         GameObject go = Inactive(Node("wear-" + wt, unit, 0, 0, 0));
         Animator anim = go.AddComponent<Animator>();
         anim.avatar = new Avatar { name = wt + "Avatar" };
-        if (isPlayer) anim.speed = PlayerAnimSpeed;
+        if (isPlayer) { anim.speed = PlayerAnimSpeed; anim.runtimeAnimatorController = Body.Player; }
         else anim.applyRootMotion = false;   // NPCs move by their NavMeshAgent
         CharacterPrefabPreferences p = go.AddComponent<CharacterPrefabPreferences>();
         p.avatar = anim.avatar;

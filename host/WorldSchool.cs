@@ -32,7 +32,7 @@ public static partial class World
 
         public static void Build()
         {
-            BuildCameras(new Vector3(0, 4, -52), 0);
+            BuildTouchCamera();
             Node("CameraStartPos", null, 0, 8, -48).transform.rotation = Quaternion.Euler(25, 0, 0);
             Node("PlayerSpawnPosition", null, 0, 0, -45, 0, "PlayerSpawnPosition");
             Lights();
@@ -98,9 +98,10 @@ public static partial class World
             Node("marker", cloth, 0, 2.6f, 0);
 
             // toilet on the ground floor (achievement for a kill in it)
-            GameObject toilet = Node("Toilet", null, 24, 0, 24);
+            GameObject toilet = Node("Toilet", null, 28, 0, 30);
             Box(toilet, 5, 3, 5);
             toilet.AddComponent<ToiletAchievementTrigger>();
+            Remark("RemarkToilet", toilet, "ui.location.phrase.2");
 
             // the roof edge: a unit standing there can be pushed off (PushFromRoofZone)
             GameObject zone = Node("PushFromRoofZone", null, 0, Floors[3], 33);
@@ -148,10 +149,19 @@ public static partial class World
             Node("marker", go, 0, 2.2f, 0);
         }
 
+        // a rival walking in says something about the place (LocationTriggerPhrase)
+        static void Remark(string name, GameObject parent, string phrase)
+        {
+            GameObject go = Node(name, parent, 0, 0, 0);
+            Box(go, 5, 3, 5);
+            go.AddComponent<LocationTriggerPhrase>().phrase = phrase;
+        }
+
         static void Graveyard()
         {
             // behind the school, south-east: the level-1/2 shovel lies at 32.3, 3.04, -105.95
             GameObject yard = Node("Graveyard", null, 0, 0, 0);
+            Remark("RemarkGraveyard", Node("GraveyardGate", yard, 34, 0, -92), "ui.location.phrase.1");
             Grave("grave_01", yard, new Vector3(28, 0, -100));
             Grave("grave_02 (2)", yard, new Vector3(34, 0, -100));
             Grave("grave_03", yard, new Vector3(40, 0, -100));

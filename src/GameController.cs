@@ -144,6 +144,8 @@ public class GameController : MonoBehaviour {
             yield return new WaitForSeconds(dayScheduleDurations[(int)daySchedule]);
             SetSchedule((DaySchedule)((int)daySchedule + 1));
         }
+        yield return new WaitForSeconds(dayScheduleDurations[(int)daySchedule]);
+        DayEnd();
     }
     private void DayEnd() {
         if (!isGameInProgress) return;

@@ -25,7 +25,6 @@ public class Weapon : MonoBehaviour
     public static bool IsBigWeapon(WeaponType type) {
         switch (type) {
         case WeaponType.baseballBat:
-        case WeaponType.shovel:
         case WeaponType.katana:
         case WeaponType.axe:
         case WeaponType.hummer:
