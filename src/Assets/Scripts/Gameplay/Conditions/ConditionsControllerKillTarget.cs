@@ -27,6 +27,7 @@ public class ConditionsControllerKillTarget : ConditionsController
                 SoundController.Instance.SetMood(SoundController.SoundMood.gameplayTheme, true);
             };
         GameController.Instance().StartCoroutine(GameController.Instance().UpdateSchedule());
+        HUD.Instance().StartCoroutine(HUD.Instance().UpdateScheduleLabel());
         StartCoroutine(
             Actions.DelayCall(() => { 
                 HUD.Instance().AddTaskBubble(I18n.GetString(title), GameObject.FindWithTag("Player"), SpeechBubbleWithTask.Icon.kill);        
