@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 
 // Chapters played as a user plays them: chapter 1 passed (shovel, kill, bury, confess), the ways to lose
-// it, and the nightmare chapter 2 once chapter 1 is passed.
+// it (an innocent killed before a teacher: NpcTests), and the nightmare chapter 2 once chapter 1 is passed.
 public class ChapterTests
 {
     static readonly string[] Start = { "click NewGameButton", "click 1", "wait 3", "key Escape", "walk Weapon", "click ActionButton" };
@@ -81,17 +81,6 @@ public class ChapterTests
         string output = HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "click 1", "wait 3", "key Escape", "wait 290", "look");
         Assert.Contains("label DialogLabelText: The day is over. Senpai went home...", output);
         Assert.Contains("screens: HUD, pause, message", output);
-        Assert.Contains("disabled: ResumeButton", output);
-    }
-
-    // Shinji (a plain student) at his desk in the lesson, in front of the teacher
-    [Fact]
-    public void KillingAnInnocentInFrontOfTheTeacherGetsTheGirlCaught()
-    {
-        string output = HostRun.Play(HostRun.NewFolder(), Concat(Start, "wait 35", "walk Shinji", "wait 0.5",
-            "click ActionButton", "wait 3", "look", "wait 5", "look"));
-        Assert.Contains("bubble Player(Clone): You killed an innocent...", output);
-        Assert.Contains("label DialogLabelText: A teacher caught you!", output);
         Assert.Contains("disabled: ResumeButton", output);
     }
 

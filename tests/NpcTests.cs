@@ -32,13 +32,15 @@ public class NpcTests
             "wait 50", "walk TeachersPlace-1" };
         for (int i = 0; i < 10; i++) commands = commands.Concat(new[] { "wait 1", "look" }).ToArray();
         string output = HostRun.Play(HostRun.NewFolder(), commands.Concat(new[] { "walk Shinji", "wait 1", "look",
-            "click ActionButton", "wait 1", "look", "wait 6", "look" }).ToArray());
+            "click ActionButton", "wait 1", "look", "wait 2", "look", "wait 7", "look" }).ToArray());
         string[] looks = PlayTests.Looks(output);
         string remarks = string.Join("", looks.Take(10));
         Assert.Matches(@"bubble NPC-Default\(Clone\)\w+: (Why are you carrying that\?|Are you okay\?|You look strange today\.|Put that away!|Are you gardening\?)", remarks);
         Assert.Contains("action: takearms1", looks[10]);
         Assert.Contains("label ActionLabel: Shinji", looks[10]);
         Assert.Matches(@"bubble NPC-Default\(Clone\)(Eriko|Takumi): (Help! Somebody help!|Don't kill me!|She's crazy!|Teacher! Teacher!)", looks[11]);
-        Assert.Contains("label DialogLabelText: A teacher caught you!", looks[12]);
+        Assert.Contains("bubble Player(Clone): You killed an innocent...", looks[12]);
+        Assert.Contains("label DialogLabelText: A teacher caught you!", looks[13]);
+        Assert.Contains("disabled: ResumeButton", looks[13]);
     }
 }

@@ -42,16 +42,21 @@ public class ShopTests
         Assert.DoesNotContain("6/Label", output);
     }
 
+    // The only test that runs the game in the test process: the stand-in's purchase approval is a test's own call.
     [Fact]
     public void BoughtUnlockOpensChaptersSixToNine()
     {
         PlayerPrefs.FilePath = System.IO.Path.Combine(HostRun.NewFolder(), "playerprefs.json");
         Game.Boot();
+        GameController.LevelIndex = 7;
+        Assert.Equal(GameController.FREE_LEVELS_QUANTITY, GameController.LevelIndex);
         GoogleIAB.ApproveNextPurchaseForTest();
         Game.Execute("click NewGameButton");
         Game.Execute("click BuyUnlockButton");
         string output = Game.Execute("look");
         Assert.Contains("label 9/Label: Chapter 9", output);
         Assert.False(Account.IsAdsEnabled);
+        GameController.LevelIndex = 7;
+        Assert.Equal(7, GameController.LevelIndex);
     }
 }
