@@ -97,8 +97,8 @@ public static partial class World
             Box(cloth, 2, 2.5f, 2);
             Node("marker", cloth, 0, 2.6f, 0);
 
-            // toilet on the ground floor (achievement for a kill in it)
-            GameObject toilet = Node("Toilet", null, 28, 0, 30);
+            // the toilet, where students sneak a smoke on the bench (achievement for a kill in it)
+            GameObject toilet = Node("Toilet", null, -20, 0, -30);
             Box(toilet, 5, 3, 5);
             toilet.AddComponent<ToiletAchievementTrigger>();
             Remark("RemarkToilet", toilet, "ui.location.phrase.2");

@@ -113,11 +113,18 @@ public class BaseUnitController : MonoBehaviour
         if (other.tag == Tags.Stairs && other.GetComponent<StairsDirection>() != null) {
             stairs = other.GetComponent<StairsDirection>();
         }
+        // senpai feels the player come close: she blushes (PlayerController.SenpaiNear)
+        if (tag == Tags.Senpai && other.tag == Tags.Player && IsAlive) {
+            other.GetComponent<PlayerController>().SenpaiNear(true);
+        }
     }
 
     public void OnTriggerExit(Collider other) {
         if (stairs != null && other.GetComponent<StairsDirection>() == stairs) {
             stairs = null;
+        }
+        if (tag == Tags.Senpai && other.tag == Tags.Player) {
+            other.GetComponent<PlayerController>().SenpaiNear(false);
         }
     }
 
