@@ -62,17 +62,20 @@ public class ChapterTests
     }
 
     [Fact]
-    public void NightmareChapterTwoIsPassedByKillingItsTarget()
+    public void NightmareChapterTwoIsPassedByKillingItsTargetAndChapterThreeFollows()
     {
         string output = HostRun.Play(CopyOfChapterOne(), "click ContinueButton", "wait 3", "look", "click ActionButton",
             "wait 3", "look", "key Escape", "walk Weapon", "click ActionButton", "wait 1", "walk Target", "wait 0.5",
-            "click ActionButton", "wait 8", "look", "click SkipButton", "wait 5", "look");
+            "click ActionButton", "wait 8", "look", "click SkipButton", "wait 5", "look",
+            "click ActionButton", "wait 3", "key Escape", "wait 90", "walk Senpai", "wait 0.5", "look");
         Assert.Contains("action: continueicon", output);
         Assert.Contains("scene: school, chapter 2", output);
         Assert.Contains("label TargetNameLabel: Koichi", output);
         Assert.Contains("Chapter 2 passed: +200 coins", output);
         Assert.Contains("cut scene CutScene-2-2", output);
         Assert.Contains("scene: home, coins 300, chapters passed 2", output);
+        // chapter 3: in the lesson, the rival calls out when the girl comes close to senpai
+        Assert.Contains("bubble NPC-Default(Clone)Angelina: Senpai! Wait for me!", output);
     }
 
     [Fact]
