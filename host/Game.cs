@@ -17,7 +17,6 @@ public static class Game
     public static void Boot()
     {
         EngineLoop.Reset();
-        ResetStatics();
         QuitRequested = false;
         World.RegisterPrefabs();
         Ui.RegisterPrefabs();
@@ -25,23 +24,6 @@ public static class Game
         EngineLoop.RegisterScene(1, () => { World.BuildSchoolScene(); Ui.BuildSchoolUi(); });
         EngineLoop.LoadScene(0);
         EngineLoop.Run(0.5f, FrameTime);
-    }
-
-    // A fresh process starts with the game's static state at its defaults; tests boot many times in one.
-    static void ResetStatics()
-    {
-        GameController.LevelIndex = 0;
-        GameController.lastPlayedLevel = 0;
-        GameController.IsGameStarted = false;
-        GameController.canShowAds = false;
-        GameController.loadingOperation = null;
-        SetStatic(typeof(MainScreen), "isFirstStart", false);
-    }
-
-    static void SetStatic(Type type, string field, object value)
-    {
-        FieldInfo f = type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f != null) f.SetValue(null, value);
     }
 
     public static string Execute(string line)

@@ -846,7 +846,7 @@ public class PlayerController : BaseUnitController {
 		HearedTalk (phraseId, target, color, type, true);
 	}
 
-	public void HearedTalk (string phraseId, GameObject target, Color color, SpeechBubble.BubbleType type, bool playFaceAnimation) {
+	public void HearedTalk (string phraseId, GameObject target, Color color, SpeechBubble.BubbleType type, bool playFaceAnimation = true) {
 		NpcController npc = target.GetComponent <NpcController> ();
 		HUD.Instance ().AddSpeechBubble (I18n.GetString(phraseId), target, color, type,
 			Mathf.Clamp (npc == null ? 5.0f : npc.characterSound.lastPhraseTime, 2.0f, 5.0f));

@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Finished = 2 }
 
 	public class ShowOptions
 	{
@@ -13,20 +13,12 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public static bool isInitialized { get; private set; }
-		public static bool isSupported { get { return true; } }
-
 		public static void Initialize(string gameId, bool testMode = false)
 		{
-			isInitialized = true;
 			Debug.Log("[Ads] initialized " + gameId + (testMode ? " (test mode)" : ""));
 		}
 
 		public static bool IsReady(string placementId = null) { return true; }
-
-		public static void Show() { Show(null, null); }
-		public static void Show(string placementId) { Show(placementId, null); }
-		public static void Show(ShowOptions options) { Show(null, options); }
 
 		public static void Show(string placementId, ShowOptions options)
 		{

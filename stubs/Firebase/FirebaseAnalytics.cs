@@ -6,10 +6,9 @@ namespace Firebase.Analytics
 {
 	public class Parameter
 	{
-		public string Name { get; private set; }
-		public string Value { get; private set; }
-		public Parameter(string parameterName, string parameterValue) { Name = parameterName; Value = parameterValue; }
-		public override string ToString() { return Name + "=" + Value; }
+		readonly string name, value;
+		public Parameter(string parameterName, string parameterValue) { name = parameterName; value = parameterValue; }
+		public override string ToString() { return name + "=" + value; }
 	}
 
 	public static class FirebaseAnalytics

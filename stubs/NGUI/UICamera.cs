@@ -10,11 +10,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 lastPos;
-		public Vector2 delta;
-		public Vector2 totalDelta;
-		public GameObject pressed;
-		public GameObject current;
 	}
 
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
@@ -24,7 +19,7 @@ public class UICamera : MonoBehaviour
 	Camera mCam;
 
 	/// <summary>The Camera on this object (added if the object has none).</summary>
-	public Camera cachedCamera
+	Camera cachedCamera
 	{
 		get
 		{
@@ -35,7 +30,7 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>First active and enabled UICamera, or null.</summary>
-	public static UICamera first
+	static UICamera first
 	{
 		get
 		{
@@ -64,15 +59,11 @@ public class UICamera : MonoBehaviour
 		if (go == null) return;
 		if (!go.activeInHierarchy) { Debug.Log("[NGUI] click ignored, " + go.name + " is not active"); return; }
 		currentTouchID = 0;
-		currentTouch.current = go;
-		currentTouch.pressed = go;
-		currentTouch.delta = currentTouch.totalDelta = Vector2.zero;
 		UIButton button = go.GetComponent<UIButton>();
 		if (button != null) button.Press();
 		Notify(go, "OnPress", true);
 		if (button != null) button.Release();
 		Notify(go, "OnPress", false);
-		currentTouch.pressed = null;
 		Notify(go, "OnClick", null);
 		if (button != null && go.activeInHierarchy) button.Click();
 	}
@@ -82,14 +73,9 @@ public class UICamera : MonoBehaviour
 	{
 		if (go == null) return;
 		currentTouchID = 0;
-		currentTouch.lastPos = currentTouch.pos;
 		currentTouch.pos = screenPos;
-		currentTouch.current = go;
-		currentTouch.delta = Vector2.zero;
-		if (pressed) currentTouch.totalDelta = Vector2.zero;
 		UIButton button = go.GetComponent<UIButton>();
 		if (button != null) { if (pressed) button.Press(); else button.Release(); }
-		currentTouch.pressed = pressed ? go : null;
 		Notify(go, "OnPress", pressed);
 	}
 
@@ -99,11 +85,7 @@ public class UICamera : MonoBehaviour
 		if (go == null) return;
 		currentTouchID = 0;
 		Vector2 delta = screenPos - currentTouch.pos;
-		currentTouch.lastPos = currentTouch.pos;
 		currentTouch.pos = screenPos;
-		currentTouch.delta = delta;
-		currentTouch.totalDelta = currentTouch.totalDelta + delta;
-		currentTouch.current = go;
 		Notify(go, "OnDrag", delta);
 	}
 

@@ -5,12 +5,10 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Pressed = 2, Disabled }
 
 	protected State mState = State.Normal;
-	protected bool mInteractable = true;
-
-	public State state { get { return mState; } set { SetState(value, false); } }
+	bool mInteractable = true;
 
 	/// <summary>Enabled component and not switched off through isEnabled.</summary>
 	public virtual bool isEnabled
@@ -31,10 +29,8 @@ public class UIButton : UIButtonColor
 	public static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	public string hoverSprite;
-	public string disabledSprite;
-	protected string mNormalSprite;
-	protected string mPressedSprite;
+	string mNormalSprite;
+	string mPressedSprite;
 
 	public string normalSprite
 	{
@@ -54,8 +50,6 @@ public class UIButton : UIButtonColor
 		switch (state)
 		{
 			case State.Pressed: ShowSprite(mPressedSprite); break;
-			case State.Hover: ShowSprite(hoverSprite); break;
-			case State.Disabled: ShowSprite(disabledSprite); break;
 			default: ShowSprite(mNormalSprite); break;
 		}
 	}
@@ -84,14 +78,12 @@ public class UIButton : UIButtonColor
 
 public class UIPopupList : MonoBehaviour
 {
-	public static UIPopupList current;
-
 	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	protected string mSelectedItem;
+	string mSelectedItem;
 	bool mExecuting;
 
-	/// <summary>Setting the value (non-null) runs onChange with current = this.</summary>
+	/// <summary>Setting the value (non-null) runs onChange.</summary>
 	public string value
 	{
 		get { return mSelectedItem; }
@@ -99,24 +91,20 @@ public class UIPopupList : MonoBehaviour
 		{
 			mSelectedItem = value;
 			if (mSelectedItem == null || mExecuting) return;
-			UIPopupList before = current;
-			current = this;
 			mExecuting = true;
 			try { EventDelegate.Execute(onChange); }
-			finally { mExecuting = false; current = before; }
+			finally { mExecuting = false; }
 		}
 	}
 }
 
 public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	protected float mValue = 1f;
+	float mValue = 1f;
 	bool mExecuting;
 
-	/// <summary>Value in 0..1; setting it runs onChange with current = this.</summary>
+	/// <summary>Value in 0..1; setting it runs onChange.</summary>
 	public float value
 	{
 		get { return mValue; }
@@ -124,11 +112,9 @@ public class UIProgressBar : MonoBehaviour
 		{
 			mValue = value < 0f ? 0f : (value > 1f ? 1f : value);
 			if (mExecuting) return;
-			UIProgressBar before = current;
-			current = this;
 			mExecuting = true;
 			try { EventDelegate.Execute(onChange); }
-			finally { mExecuting = false; current = before; }
+			finally { mExecuting = false; }
 		}
 	}
 }
@@ -142,6 +128,5 @@ public class UIScrollView : MonoBehaviour
 
 public class UIDragObject : MonoBehaviour
 {
-	public Transform target;
 	public UIRect contentRect;
 }

@@ -8,17 +8,11 @@ public abstract class UIRect : MonoBehaviour
 	[System.Serializable]
 	public class AnchorPoint
 	{
-		public Transform target;
-		public float relative;
 		public int absolute;
-		public AnchorPoint() { }
-		public AnchorPoint(float relative) { this.relative = relative; }
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint(0f);
-	public AnchorPoint rightAnchor = new AnchorPoint(1f);
-	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public abstract float alpha { get; set; }
 
@@ -41,10 +35,9 @@ public abstract class UIRect : MonoBehaviour
 
 public class UIWidget : UIRect
 {
-	protected Color mColor = Color.white;
-	protected int mWidth = 100;
-	protected int mHeight = 100;
-	protected int mDepth = 0;
+	Color mColor = Color.white;
+	int mWidth = 100;
+	int mHeight = 100;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public override float alpha
@@ -52,58 +45,47 @@ public class UIWidget : UIRect
 		get { return mColor.a; }
 		set { Color c = mColor; c.a = value; mColor = c; }
 	}
-	public int depth { get { return mDepth; } set { mDepth = value; } }
-	public int width { get { return mWidth; } set { mWidth = value < 2 ? 2 : value; } }
-	public int height { get { return mHeight; } set { mHeight = value < 2 ? 2 : value; } }
+	public int depth;
 	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-	public void SetDimensions(int w, int h) { width = w; height = h; }
+	public void SetDimensions(int w, int h) { mWidth = w < 2 ? 2 : w; mHeight = h < 2 ? 2 : h; }
 }
 
 /// <summary>Base of UISprite and UITexture (filled sprites).</summary>
 public abstract class UIBasicSprite : UIWidget
 {
-	protected float mFillAmount = 1f;
 	public bool invert;
-	public float fillAmount
-	{
-		get { return mFillAmount; }
-		set { mFillAmount = value < 0f ? 0f : (value > 1f ? 1f : value); }
-	}
+	public float fillAmount = 1f;
 }
 
 public class UILabel : UIWidget
 {
-	protected string mText = "";
+	string mText = "";
 	public string text { get { return mText; } set { mText = value ?? ""; } }
-	public override string ToString() { return mText; }
 }
 
 /// <summary>What UISprite.GetAtlasSprite() returns: a sprite's entry in the atlas.</summary>
 public class UISpriteData
 {
-	public string name;
-	public int x, y;
 	public int width = 64;
 	public int height = 64;
 }
 
 public class UISprite : UIBasicSprite
 {
-	protected string mSpriteName = "";
+	string mSpriteName = "";
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 	/// <summary>No atlas here: every sprite is 64x64.</summary>
-	public UISpriteData GetAtlasSprite() { return new UISpriteData { name = mSpriteName }; }
+	public UISpriteData GetAtlasSprite() { return new UISpriteData(); }
 }
 
 public class UITexture : UIBasicSprite
 {
-	protected Texture mTexture;
-	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+	public Texture mainTexture;
 }
 
 public class UIPanel : UIRect
 {
-	protected float mAlpha = 1f;
+	float mAlpha = 1f;
 	public int depth;
 	public override float alpha
 	{

@@ -12,21 +12,15 @@ namespace Prime31
 	{
 		public string productId { get; set; }
 		public string price { get; set; }
-		public string title { get; set; }
-		public string description { get; set; }
-		public override string ToString() { return productId + " " + price; }
 	}
 
 	public class GooglePurchase
 	{
 		public string productId { get; set; }
-		public string orderId { get; set; }
-		public override string ToString() { return productId + " " + orderId; }
 	}
 
 	public static class GoogleIABManager
 	{
-		public static event Action billingSupportedEvent;
 		public static event Action<string> billingNotSupportedEvent;
 		public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 		public static event Action<string> queryInventoryFailedEvent;
@@ -34,7 +28,6 @@ namespace Prime31
 		public static event Action<string, int> purchaseFailedEvent;
 		public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 
-		internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 		internal static void RaiseInventory(List<GooglePurchase> p, List<GoogleSkuInfo> s) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(p, s); }
 		internal static void RaisePurchaseSucceeded(GooglePurchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }
 		internal static void RaisePurchaseFailed(string error, int response) { if (purchaseFailedEvent != null) purchaseFailedEvent(error, response); }
@@ -43,22 +36,17 @@ namespace Prime31
 
 	public static class GoogleIAB
 	{
-		public const string NotPaidMessage = "user cancelled / not paid";
+		const string NotPaidMessage = "user cancelled / not paid";
 
 		static bool approveNext;
-		static bool logging;
-		static int orderCounter;
 		static readonly List<string> owned = new List<string>();
 
 		/// <summary>Extra, TEST ONLY (the host must never call it): the next purchaseProduct succeeds, once.</summary>
 		public static void ApproveNextPurchaseForTest() { approveNext = true; }
 
-		public static void enableLogging(bool shouldEnable) { logging = shouldEnable; }
-
 		public static void init(string publicKey)
 		{
 			Debug.Log("[IAB] billing ready");
-			GoogleIABManager.RaiseBillingSupported();
 		}
 
 		public static void queryInventory(string[] skus)
@@ -66,8 +54,7 @@ namespace Prime31
 			List<GoogleSkuInfo> infos = new List<GoogleSkuInfo>();
 			if (skus != null)
 				foreach (string sku in skus)
-					infos.Add(new GoogleSkuInfo { productId = sku, price = "$1.99", title = sku, description = sku });
-			if (logging) Debug.Log("[IAB] inventory: " + infos.Count + " skus, no purchases");
+					infos.Add(new GoogleSkuInfo { productId = sku, price = "$1.99" });
 			GoogleIABManager.RaiseInventory(new List<GooglePurchase>(), infos);
 		}
 
@@ -76,7 +63,7 @@ namespace Prime31
 			if (approveNext)
 			{
 				approveNext = false;
-				GooglePurchase p = new GooglePurchase { productId = sku, orderId = "TEST." + (++orderCounter) };
+				GooglePurchase p = new GooglePurchase { productId = sku };
 				owned.Add(sku);
 				Debug.Log("[IAB] purchase approved (test) " + sku);
 				GoogleIABManager.RaisePurchaseSucceeded(p);
@@ -94,7 +81,7 @@ namespace Prime31
 				return;
 			}
 			Debug.Log("[IAB] consumed " + sku);
-			GoogleIABManager.RaiseConsumeSucceeded(new GooglePurchase { productId = sku, orderId = "" });
+			GoogleIABManager.RaiseConsumeSucceeded(new GooglePurchase { productId = sku });
 		}
 	}
 }

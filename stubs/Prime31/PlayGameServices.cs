@@ -10,7 +10,6 @@ namespace Prime31
 {
 	public class GPGSnapshot
 	{
-		public string name;
 		public byte[] data;
 		public bool hasDataAvailable;
 	}
@@ -21,43 +20,31 @@ namespace Prime31
 		public static event Action<string> authenticationFailedEvent;
 		public static event Action userSignedOutEvent;
 		public static event Action<GPGSnapshot> loadSnapshotSucceededEvent;
-		public static event Action<string> loadSnapshotFailedEvent;
 
 		internal static void RaiseAuthenticationSucceeded(string player) { if (authenticationSucceededEvent != null) authenticationSucceededEvent(player); }
-		internal static void RaiseAuthenticationFailed(string error) { if (authenticationFailedEvent != null) authenticationFailedEvent(error); }
 		internal static void RaiseUserSignedOut() { if (userSignedOutEvent != null) userSignedOutEvent(); }
 		internal static void RaiseLoadSnapshotSucceeded(GPGSnapshot s) { if (loadSnapshotSucceededEvent != null) loadSnapshotSucceededEvent(s); }
-		internal static void RaiseLoadSnapshotFailed(string error) { if (loadSnapshotFailedEvent != null) loadSnapshotFailedEvent(error); }
 	}
 
 	public static class PlayGameServices
 	{
-		public const string LocalPlayerName = "LocalPlayer";
+		const string LocalPlayerName = "LocalPlayer";
 
 		static bool signedIn;
 		static readonly List<string> unlocked = new List<string>();
-		static string folder;
 
-		/// <summary>Extra: ids unlocked so far (in this process), in order.</summary>
-		public static IList<string> UnlockedAchievements { get { return unlocked.AsReadOnly(); } }
-
-		/// <summary>Extra: where snapshots go (settable). Default: env SCHOOLGAME_SNAPSHOTS, else the folder
+		/// <summary>Where snapshots go: env SCHOOLGAME_SNAPSHOTS, else the folder
 		/// "<prefs file name>-snapshots" beside the PlayerPrefs file (a test with its own prefs file has its own "cloud").</summary>
-		public static string SnapshotFolder
+		static string SnapshotFolder
 		{
 			get
 			{
-				if (!string.IsNullOrEmpty(folder)) return folder;
 				string env = Environment.GetEnvironmentVariable("SCHOOLGAME_SNAPSHOTS");
 				if (!string.IsNullOrEmpty(env)) return env;
 				string prefs = Path.GetFullPath(PlayerPrefs.FilePath);
 				return Path.Combine(Path.GetDirectoryName(prefs), Path.GetFileNameWithoutExtension(prefs) + "-snapshots");
 			}
-			set { folder = value; }
 		}
-
-		/// <summary>Extra, for tests: signed out, no achievements (no events raised).</summary>
-		public static void ResetForTest() { signedIn = false; unlocked.Clear(); }
 
 		public static bool isSignedIn() { return signedIn; }
 
@@ -111,10 +98,10 @@ namespace Prime31
 			}
 		}
 
-		/// <summary>Raises loadSnapshotSucceededEvent (hasDataAvailable false when nothing was saved) or loadSnapshotFailedEvent.</summary>
+		/// <summary>Raises loadSnapshotSucceededEvent (hasDataAvailable false when nothing was saved).</summary>
 		public static void loadSnapshot(string snapshotName)
 		{
-			GPGSnapshot snapshot = new GPGSnapshot { name = snapshotName };
+			GPGSnapshot snapshot = new GPGSnapshot();
 			try
 			{
 				string path = SnapshotPath(snapshotName);
@@ -127,7 +114,6 @@ namespace Prime31
 			catch (Exception e)
 			{
 				Debug.Log("[PlayGames] snapshot " + snapshotName + " not loaded: " + e.Message);
-				GPGManager.RaiseLoadSnapshotFailed(e.Message);
 				return;
 			}
 			Debug.Log("[PlayGames] snapshot loaded " + snapshotName + (snapshot.hasDataAvailable ? " (" + snapshot.data.Length + " bytes)" : " (no data)"));

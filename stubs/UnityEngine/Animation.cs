@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics }
+    public enum AvatarIKGoal { LeftHand = 2, RightHand }
 
     public class Avatar : Object { }
     class AnimState { public string name; public int hash; public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); }
@@ -28,28 +28,15 @@ namespace UnityEngine
         {
             transitions.Add(new AnimTransition { from = from, to = to, param = Animator.StringToHash(parameterName) });
         }
-        internal virtual RuntimeAnimatorController Template() { return this; }
     }
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-        internal override RuntimeAnimatorController Template()
-        {
-            return states.Count == 0 && runtimeAnimatorController != null ? runtimeAnimatorController.Template() : this;
-        }
-    }
+    public class AnimatorOverrideController : RuntimeAnimatorController { }
 
     public struct AnimatorStateInfo
     {
-        internal int hash, fullHash;
+        internal int hash;
         internal float time;
         public int shortNameHash { get { return hash; } }
-        public int nameHash { get { return hash; } }
         public float normalizedTime { get { return time; } }
-        public float length { get { return 1f; } }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == hash || h == fullHash; }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -73,8 +60,7 @@ namespace UnityEngine
                 states = new List<AnimState>();
                 transitions = new List<AnimTransition>();
                 if (value == null) return;
-                RuntimeAnimatorController t = value.Template();
-                foreach (AnimState s in t.states)
+                foreach (AnimState s in value.states)
                 {
                     AnimState n = new AnimState { name = s.name, hash = s.hash };
                     foreach (StateMachineBehaviour b in s.behaviours)
@@ -85,7 +71,7 @@ namespace UnityEngine
                     }
                     states.Add(n);
                 }
-                transitions.AddRange(t.transitions);
+                transitions.AddRange(value.transitions);
             }
         }
         public Avatar avatar;
@@ -112,38 +98,19 @@ namespace UnityEngine
             }
         }
 
-        // ---- host-facing (not Unity API) ----
-        public void AddState(string name, params StateMachineBehaviour[] behaviours)
-        {
-            AnimState s = new AnimState { name = name, hash = StringToHash(name) };
-            s.behaviours.AddRange(behaviours);
-            states.Add(s);
-        }
-        public void AddTransition(string from, string to, string parameterName)
-        {
-            transitions.Add(new AnimTransition { from = from, to = to, param = StringToHash(parameterName) });
-        }
-
         // ---- parameters ----
-        public void SetFloat(string name, float v) { SetFloat(StringToHash(name), v); }
         public void SetFloat(int id, float v) { floats[id] = v; }
-        public void SetFloat(string name, float v, float dampTime, float deltaTime) { SetFloat(StringToHash(name), v, dampTime, deltaTime); }
         public void SetFloat(int id, float v, float dampTime, float deltaTime)
         {
             float cur = GetFloat(id);
             floats[id] = dampTime <= 0f ? v : cur + (v - cur) * Mathf.Clamp01(deltaTime / dampTime);
         }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
-        public void SetInteger(string name, int v) { ints[StringToHash(name)] = v; }
+        float GetFloat(int id) { float v; return floats.TryGetValue(id, out v) ? v : 0f; }
         public void SetInteger(int id, int v) { ints[id] = v; }
-        public void SetBool(string name, bool v) { bools[StringToHash(name)] = v; }
         public void SetBool(int id, bool v) { bools[id] = v; }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
-        public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
         public void SetTrigger(int id) { triggers.Add(id); }
-        public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
         public void ResetTrigger(int id) { triggers.Remove(id); }
 
         // ---- states ----
@@ -163,9 +130,7 @@ namespace UnityEngine
         }
         AnimatorStateInfo Info()
         {
-            string n = current == null ? null : current.name;
-            int h = current == null ? 0 : current.hash;
-            return new AnimatorStateInfo { hash = h, fullHash = n == null ? h : StringToHash("Base Layer." + n), time = time };
+            return new AnimatorStateInfo { hash = current == null ? 0 : current.hash, time = time };
         }
 
         void Enter(AnimState s)
@@ -255,32 +220,27 @@ namespace UnityEngine
 
     public class NavMeshAgent : Behaviour
     {
-        public float speed = 3.5f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f;
-        Vector3 target, vel;
-        bool has;
-        public bool isStopped;
+        public float speed = 3.5f, stoppingDistance, radius = 0.5f, height = 2f;
+        Vector3 target;
+        bool has, isStopped;
 
         public Vector3 destination { get { return has ? target : transform.position; } set { SetDestination(value); } }
         public bool SetDestination(Vector3 p) { target = p; has = true; return true; }
         public bool hasPath { get { return has; } }
-        public bool pathPending { get { return false; } }
         public float remainingDistance { get { return has ? Vector3.Distance(transform.position, target) : 0f; } }
-        public Vector3 velocity { get { return vel; } set { vel = value; } }
         public Vector3 desiredVelocity { get { return has && !isStopped && remainingDistance > stoppingDistance ? (target - transform.position).normalized * speed : Vector3.zero; } }
-        public void Stop() { isStopped = true; vel = Vector3.zero; }
+        public void Stop() { isStopped = true; }
         public void Resume() { isStopped = false; }
-        public void ResetPath() { has = false; vel = Vector3.zero; }
+        public void ResetPath() { has = false; }
         public bool CalculatePath(Vector3 p, NavMeshPath path) { path.points = new[] { transform.position, p }; return true; }
 
         internal void Tick(float dt)
         {
-            vel = Vector3.zero;
             if (!has || isStopped || dt <= 0f) return;
             Vector3 to = target - transform.position;
             float dist = to.magnitude, step = Math.Min(speed * dt, dist - stoppingDistance);
             if (dist < 1e-4f || step <= 0f) return;
             Vector3 dir = to / dist;
-            vel = dir * speed;
             transform.position += dir * step;
             Vector3 flat = new Vector3(dir.x, 0, dir.z);
             if (flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);

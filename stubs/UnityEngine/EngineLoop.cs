@@ -45,7 +45,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += dt;
             Time.realtimeSinceStartup += dt;
 
             foreach (MonoBehaviour m in Live<MonoBehaviour>())
@@ -58,7 +57,7 @@ namespace UnityEngine
             }
             SendAll("Update");
             Resume(Coroutine.Wait.Frame);
-            foreach (Animator a in Live<Animator>()) if (a.isActiveAndEnabled) a.Tick(a.updateMode == AnimatorUpdateMode.UnscaledTime ? dt : Time.deltaTime);
+            foreach (Animator a in Live<Animator>()) if (a.isActiveAndEnabled) a.Tick(Time.deltaTime);
             foreach (NavMeshAgent n in Live<NavMeshAgent>()) if (n.isActiveAndEnabled) n.Tick(Time.deltaTime);
             SendAll("LateUpdate");
             List<Event> events = Input.TakeEvents();

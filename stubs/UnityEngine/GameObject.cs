@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject and the Transform hierarchy.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,7 +13,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -36,7 +34,7 @@ namespace UnityEngine
                 return !destroyed;
             }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public bool active { get { return activeInHierarchy; } }
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value) return;
@@ -71,24 +69,22 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T && !c.destroyed) r.Add((T)(object)c);
             return r.ToArray();
         }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>()
         {
             List<T> r = new List<T>();
-            Collect(tr, includeInactive, r);
+            Collect(tr, r);
             return r.ToArray();
         }
-        static void Collect<T>(Transform t, bool inactive, List<T> r)
+        static void Collect<T>(Transform t, List<T> r)
         {
-            if (!inactive && !t.go.activeInHierarchy) return;
+            if (!t.go.activeInHierarchy) return;
             foreach (Component c in t.go.components) if (c is T && !c.destroyed) r.Add((T)(object)c);
-            foreach (Transform ch in t.children) Collect(ch, inactive, r);
+            foreach (Transform ch in t.children) Collect(ch, r);
         }
         public T GetComponentInParent<T>()
         {
@@ -100,14 +96,12 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, object value, SendMessageOptions options)
+        public void SendMessage(string method)
         {
             bool any = false;
             foreach (Component c in components.ToArray())
-                if (c is MonoBehaviour && !c.destroyed && EngineLoop.Find(c.GetType(), method) != null) { any = true; EngineLoop.Invoke(c, method, value, false); }
-            if (!any && options == SendMessageOptions.RequireReceiver)
+                if (c is MonoBehaviour && !c.destroyed && EngineLoop.Find(c.GetType(), method) != null) { any = true; EngineLoop.Invoke(c, method, null, false); }
+            if (!any)
                 Debug.LogWarning("SendMessage " + method + " has no receiver on " + name);
         }
 
@@ -139,9 +133,7 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal List<Transform> children = new List<Transform>();
@@ -163,7 +155,7 @@ namespace UnityEngine
                 s = Vector3.Scale(t.lscale, s);
             }
         }
-        public Vector3 lossyScale { get { Vector3 p, s; Quaternion r; World(out p, out r, out s); return s; } }
+        Vector3 lossyScale { get { Vector3 p, s; Quaternion r; World(out p, out r, out s); return s; } }
         public Vector3 position
         {
             get { Vector3 p, s; Quaternion r; World(out p, out r, out s); return p; }
@@ -174,15 +166,13 @@ namespace UnityEngine
             get { Quaternion r = lrot; for (Transform t = parentT; t != null; t = t.parentT) r = t.lrot * r; return r; }
             set { lrot = (parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value).Normalized(); }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this) return;
@@ -217,7 +207,7 @@ namespace UnityEngine
         }
         public Transform FindChild(string path) { return Find(path); }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 wp, s; Quaternion r; World(out wp, out r, out s);
             Vector3 v = Quaternion.Inverse(r) * (p - wp);
@@ -225,20 +215,11 @@ namespace UnityEngine
         }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
-        public void LookAt(Vector3 target, Vector3 worldUp)
+        public void LookAt(Vector3 target)
         {
             Vector3 d = target - position;
-            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
+            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, Vector3.up);
         }
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-        public void Rotate(Vector3 euler, Space space)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self) localRotation = lrot * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
         public void Rotate(Vector3 axis, float angle) { localRotation = lrot * Quaternion.AngleAxis(angle, axis); }
     }
 }

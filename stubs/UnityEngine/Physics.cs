@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
         public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
@@ -20,27 +19,19 @@ namespace UnityEngine
     {
         Vector3 o, d;
         public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-        public Vector3 origin { get { return o; } set { o = value; } }
-        public Vector3 direction { get { return d; } set { d = value.normalized; } }
+        public Vector3 origin { get { return o; } }
+        public Vector3 direction { get { return d; } }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+    public enum CollisionDetectionMode { ContinuousDynamic = 2 }
     [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
-    }
+    public enum RigidbodyConstraints { FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112 }
 
     public class Rigidbody : Component
     {
@@ -48,7 +39,7 @@ namespace UnityEngine
         public Vector3 velocity, angularVelocity;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+        public void AddForce(Vector3 force) { }
     }
 
     public class Collider : Component
@@ -115,11 +106,10 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool queriesHitTriggers = true;
         public const int DefaultRaycastLayers = ~4;
 
         static HashSet<Pair> touching = new HashSet<Pair>();
-        internal static void ResetAll() { touching.Clear(); queriesHitTriggers = true; }
+        internal static void ResetAll() { touching.Clear(); }
 
         static bool Usable(Collider c) { return c.enabled && !c.destroyed && c.go != null && c.go.live && c.go.activeInHierarchy; }
 
@@ -214,34 +204,26 @@ namespace UnityEngine
             return true;
         }
 
-        internal static RaycastHit MakeHit(Collider c, Vector3 o, Vector3 d, float dist)
-        {
-            Vector3 p = o + d * dist;
-            Vector3 n = (p - c.bounds.center).normalized;
-            return new RaycastHit { collider = c, distance = dist, point = p, normal = n.sqrMagnitude > 0 ? n : -d };
-        }
-
-        static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
         {
             hit = new RaycastHit();
             Vector3 d = direction.normalized;
             if (d.sqrMagnitude == 0) return false;
-            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             float best = float.MaxValue;
             foreach (Collider c in All())
             {
-                if ((layerMask & (1 << c.go.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+                if ((layerMask & (1 << c.go.layer)) == 0) continue;
                 float dist;
-                if (Hit(c, origin, d, radius, out dist) && dist <= maxDistance && dist < best) { best = dist; hit = MakeHit(c, origin, d, dist); }
+                if (Hit(c, origin, d, radius, out dist) && dist <= maxDistance && dist < best) { best = dist; hit = new RaycastHit { collider = c, distance = dist }; }
             }
             return hit.collider != null;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { return Cast(origin, 0, direction, out hit, maxDistance, layerMask, q); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { return Cast(ray.origin, 0, ray.direction, out hit, maxDistance, layerMask, q); }
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        { return Cast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask, q); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        { return Cast(origin, 0, direction, out hit, maxDistance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        { return Cast(ray.origin, 0, ray.direction, out hit, maxDistance, layerMask); }
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        { return Cast(ray.origin, radius, ray.direction, out hit, maxDistance, layerMask); }
     }
 }

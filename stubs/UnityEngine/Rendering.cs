@@ -1,27 +1,20 @@
 // Stand-in for the Unity engine (UnityEngine): camera, renderers, materials, lights, particles and audio
 // (values are kept; nothing is drawn or heard).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object { public int width = 64, height = 64; }
+    public class Texture : Object { }
     public class Texture2D : Texture { }
     public class Font : Object { }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-        public Texture mainTexture;
-    }
+    public class Material : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material[] mats = new Material[0];
         public Material[] materials { get { return (Material[])mats.Clone(); } set { mats = value == null ? new Material[0] : (Material[])value.Clone(); } }
     }
-    public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
     public class Light : Behaviour
@@ -32,7 +25,6 @@ namespace UnityEngine
     public class LensFlare : Behaviour
     {
         public float brightness = 1f;
-        public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -46,7 +38,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
+        float fieldOfView = 60f;
 
         // the enabled Camera on an active object tagged MainCamera
         public static Camera main
@@ -92,7 +84,6 @@ namespace UnityEngine
         public void UnPause() { playing = true; }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
     }
 }
@@ -101,9 +92,7 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        Dictionary<string, float> values = new Dictionary<string, float>();
-        public bool SetFloat(string name, float value) { values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+        public bool SetFloat(string name, float value) { return true; }
     }
 }
 

@@ -8,9 +8,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float deltaTime, unscaledDeltaTime, time, unscaledTime, realtimeSinceStartup, timeScale = 1f;
+        public static float deltaTime, unscaledDeltaTime, time, realtimeSinceStartup, timeScale = 1f;
         public static int frameCount;
-        internal static void ResetAll() { deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0; timeScale = 1; frameCount = 0; }
+        internal static void ResetAll() { deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0; timeScale = 1; frameCount = 0; }
     }
 
     public static class Debug
@@ -19,17 +19,15 @@ namespace UnityEngine
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Input
     {
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static Dictionary<string, float> axes = new Dictionary<string, float>();
         static List<Event> events = new List<Event>();
 
-        // not Unity API: the host feeds keys (mouse buttons are KeyCode.Mouse0..2) and axes
+        // not Unity API: the host feeds keys (mouse buttons are KeyCode.Mouse0..2)
         public static void Press(KeyCode k)
         {
             held.Add(k); down.Add(k);
@@ -40,20 +38,16 @@ namespace UnityEngine
             held.Remove(k); up.Add(k);
             if (k < KeyCode.Mouse0) events.Add(new Event { type = EventType.KeyUp, keyCode = k, shift = Shift });
         }
-        public static void SetAxis(string name, float v) { axes[name] = v; }
 
         internal static bool Shift { get { return held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift); } }
         internal static List<Event> TakeEvents() { List<Event> r = events; events = new List<Event>(); return r; }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
-        internal static void ResetAll() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); events.Clear(); }
+        internal static void ResetAll() { held.Clear(); down.Clear(); up.Clear(); events.Clear(); }
 
-        public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
         public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
-        public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
-        public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+        public static float GetAxis(string name) { return 0f; }
     }
 
     public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7 }
@@ -76,7 +70,7 @@ namespace UnityEngine
 
     public static class RenderSettings { public static float ambientIntensity = 1f; }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal int level = -1, frames;
         public bool isDone;
@@ -95,7 +89,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int loadedLevel;
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -177,20 +170,16 @@ namespace UnityEngine
         public static float GetFloat(string key, float def = 0f) { float v; return D.floats.TryGetValue(key, out v) ? v : def; }
         public static string GetString(string key, string def = "") { string v; return D.strings.TryGetValue(key, out v) ? v : def; }
         public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key); }
-        public static void DeleteAll() { D.ints.Clear(); D.floats.Clear(); D.strings.Clear(); Save(); }
     }
 
     public class TextAsset : Object
     {
-        byte[] data = new byte[0];
-        public TextAsset() { }
-        public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        byte[] data;
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text
         {
             get { string s = System.Text.Encoding.UTF8.GetString(data); return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s; }
         }
-        public byte[] bytes { get { return data; } }
     }
 
     public static class Resources
@@ -259,7 +248,6 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type)) { GameObject g = Prefab(path); return g == null ? null : g.GetComponent(type); }
             return Placeholder(path, type == typeof(Texture) ? typeof(Texture2D) : type);
         }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         // registered prefabs directly inside the folder, by path order
         public static T[] LoadAll<T>(string folder) where T : Object
         {
