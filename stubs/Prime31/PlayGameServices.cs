@@ -33,14 +33,12 @@ namespace Prime31
 		static bool signedIn;
 		static readonly List<string> unlocked = new List<string>();
 
-		/// <summary>Where snapshots go: env SCHOOLGAME_SNAPSHOTS, else the folder
-		/// "<prefs file name>-snapshots" beside the PlayerPrefs file (a test with its own prefs file has its own "cloud").</summary>
+		/// <summary>Where snapshots go: the folder "<prefs file name>-snapshots" beside the PlayerPrefs file
+		/// (a test with its own prefs file has its own "cloud").</summary>
 		static string SnapshotFolder
 		{
 			get
 			{
-				string env = Environment.GetEnvironmentVariable("SCHOOLGAME_SNAPSHOTS");
-				if (!string.IsNullOrEmpty(env)) return env;
 				string prefs = Path.GetFullPath(PlayerPrefs.FilePath);
 				return Path.Combine(Path.GetDirectoryName(prefs), Path.GetFileNameWithoutExtension(prefs) + "-snapshots");
 			}
