@@ -44,7 +44,7 @@ public class ShopTests
 
     // The only test that runs the game in the test process: the stand-in's purchase approval is a test's own call.
     [Fact]
-    public void BoughtUnlockOpensChaptersSixToNine()
+    public void BoughtUnlockOpensChaptersSixToNineAndEachChapterLoads()
     {
         PlayerPrefs.FilePath = System.IO.Path.Combine(HostRun.NewFolder(), "playerprefs.json");
         Game.Boot();
@@ -58,5 +58,19 @@ public class ShopTests
         Assert.False(Account.IsAdsEnabled);
         GameController.LevelIndex = 7;
         Assert.Equal(7, GameController.LevelIndex);
+
+        // with the unlock, every chapter's school loads its level data and spawns its NPCs
+        for (int level = 1; level <= GameController.LEVELS_QUANTITY; level++)
+        {
+            GameController.LevelIndex = level;
+            EngineLoop.LoadScene(1);
+            EngineLoop.Run(1);
+            LevelMeta meta = GameController.Instance().levelMeta;
+            int spawned = 0;
+            foreach (string tag in new[] { "NPC", "Teacher", "Target", "Senpai" })
+                foreach (GameObject npc in GameObject.FindGameObjectsWithTag(tag))
+                    if (npc.GetComponent<NpcController>() != null) spawned++;
+            Assert.Equal(meta.npcs.Length, spawned);
+        }
     }
 }
