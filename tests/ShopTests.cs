@@ -60,6 +60,8 @@ public class ShopTests
         Assert.Equal(7, GameController.LevelIndex);
 
         // with the unlock, every chapter's school loads its level data and spawns its NPCs
+        var errors = new System.IO.StringWriter();
+        System.Console.SetError(errors);
         for (int level = 1; level <= GameController.LEVELS_QUANTITY; level++)
         {
             GameController.LevelIndex = level;
@@ -72,5 +74,6 @@ public class ShopTests
                     if (npc.GetComponent<NpcController>() != null) spawned++;
             Assert.Equal(meta.npcs.Length, spawned);
         }
+        Assert.Equal("", errors.ToString());
     }
 }
