@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // Chapters played as a user plays them: chapter 1 passed (shovel, kill, bury, confess), the ways to lose
@@ -22,10 +23,7 @@ public class ChapterTests
 
     static string[] Concat(string[] a, params string[] b)
     {
-        string[] r = new string[a.Length + b.Length];
-        a.CopyTo(r, 0);
-        b.CopyTo(r, a.Length);
-        return r;
+        return a.Concat(b).ToArray();
     }
 
     // a copy of the chapter-1 folder, for a test that changes the saved progress

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 // Chapter 1's extras as a user finds them: the president's quest (QuestDistractEriko), the tea desk,
@@ -8,10 +9,7 @@ public class ExtrasTests
 
     static string[] With(params string[] more)
     {
-        string[] r = new string[Start.Length + more.Length];
-        Start.CopyTo(r, 0);
-        more.CopyTo(r, Start.Length);
-        return r;
+        return Start.Concat(more).ToArray();
     }
 
     // Takumi asks for Eriko, the girl tells her, Eriko answers; then a cup of tea upstairs
