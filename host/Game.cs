@@ -167,9 +167,9 @@ public static class Game
             {
                 // the stairwell: its landing first, then a step into the flight up or down
                 if (floor != from.y) { floor = from.y; onLanding = false; }
-                Vector2 landing = new Vector2(-23 - from.x, -from.z);
+                Vector2 landing = new Vector2(World.StairsLandingX - from.x, -from.z);
                 if (landing.magnitude < 0.6f) onLanding = true;
-                d = onLanding ? new Vector2(-25 - from.x, (to.y > from.y ? 2.2f : -2.2f) - from.z) : landing;
+                d = onLanding ? new Vector2(World.StairsX - from.x, (to.y > from.y ? World.StairsZ : -World.StairsZ) - from.z) : landing;
             }
             else if (d.magnitude < 1.2f) break;
             Transform cam = player.GetComponent<PlayerController>().cameraMobile.transform;

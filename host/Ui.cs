@@ -54,7 +54,6 @@ public static partial class Ui
         cam.AddComponent<Camera>();
         cam.AddComponent<UICamera>();
 
-        EnsureSoundController();
         return root.transform;
     }
 
@@ -64,22 +63,6 @@ public static partial class Ui
         ScreenController sc = go.AddComponent<ScreenController>();
         sc.mainScreen = main;
         sc.pauseScreen = pause;
-    }
-
-    // SoundController lives in the first scene and survives loads (DontDestroyOnLoad in its Start).
-    static void EnsureSoundController()
-    {
-        foreach (GameObject o in EngineLoop.SceneObjects)
-            if (o != null && o.GetComponent<SoundController>() != null) return;
-        GameObject go = new GameObject("SoundController");
-        SoundController s = go.AddComponent<SoundController>();
-        s.source = go.AddComponent<AudioSource>();
-        s.source.loop = true;
-        s.themes = new AudioClip[4];
-        string[] names = { "gameplayTheme", "gameplayBadTheme", "nightmareTheme", "storyTellingTheme" };
-        for (int i = 0; i < 4; i++)
-            s.themes[i] = Resources.Load("Music/" + names[i], typeof(AudioClip)) as AudioClip;
-        s.audioMixer = Resources.Load("Audio/MainMixer", typeof(UnityEngine.Audio.AudioMixer)) as UnityEngine.Audio.AudioMixer;
     }
 
     // ---- small builders ----
@@ -195,13 +178,11 @@ public static partial class Ui
         return s;
     }
 
-    // Finds a scene object built by the world half (e.g. a shop anchor), or makes a placeholder.
-    static GameObject SceneObject(string name, Vector3 pos)
+    // Finds a scene object built by the world half (e.g. a shop anchor).
+    static GameObject SceneObject(string name)
     {
         foreach (GameObject o in EngineLoop.SceneObjects)
             if (o != null && o.name == name) return o;
-        GameObject go = new GameObject(name);
-        go.transform.position = pos;
-        return go;
+        return null;
     }
 }

@@ -82,9 +82,9 @@ public static partial class Ui
         // shop: a sibling of the menu (the player opens it at home after the menu is gone)
         GameObject shop = BuildShop(root, ms);
         ms.shopPanel = shop;
-        ms.shopMarker = SceneObject("marker_shop", new Vector3(0, 0, 0));
-        ms.shopPlayerPosition = SceneObject("ShopPlayerPosition", new Vector3(0, 0, 0)).transform;
-        ms.shopCameraPosition = SceneObject("ShopCameraPosition", new Vector3(0, 1.5f, 3f)).transform;
+        ms.shopMarker = SceneObject("marker_shop");
+        ms.shopPlayerPosition = SceneObject("ShopPlayerPosition").transform;
+        ms.shopCameraPosition = SceneObject("ShopCameraPosition").transform;
         return go;
     }
 

@@ -1,5 +1,6 @@
-// The NPC AI animator graphs (see the comment at the top of AiEventsDetector): students run from a murder
-// and fetch a teacher when they find a body; teachers come to check the body and catch the player.
+// The NPC AI animator graphs (on the NPC's "AI" child, beside AiEventsDetector, which sets "OnMurder" and
+// "OnCorpse"; NpcController.Die sets "OnDied"): students run from a murder and fetch a teacher when they
+// find a body; teachers come to check the body and catch the player.
 // They are the wears' aiController: CharacterPrefabPreferences.ApplyAppearance gives the active wear's
 // graph to the NPC's AI animator (the teacher wear the teacher graph), InitLevel5 swaps one in at night.
 using UnityEngine;

@@ -22,6 +22,10 @@ public class WorldStairs : MonoBehaviour
 
 public static partial class World
 {
+    // the stairwell at the school's west wall: each floor's landing, and the flights' zones beside it
+    // (to the north the one going up, to the south the one going down)
+    internal const float StairsLandingX = -23, StairsX = -25, StairsZ = 2.2f;
+
     static class School
     {
         public static readonly Vector3[] Waypoints =
@@ -75,11 +79,11 @@ public static partial class World
 
             // stairwell at the west wall: from each landing, the zone to the north goes up, the one to the south down
             Transform[] landings = new Transform[Floors.Length];
-            for (int f = 0; f < Floors.Length; f++) landings[f] = Point("StairsLanding-" + f, school, -23, Floors[f], 0, 90);
+            for (int f = 0; f < Floors.Length; f++) landings[f] = Point("StairsLanding-" + f, school, StairsLandingX, Floors[f], 0, 90);
             for (int f = 0; f < Floors.Length; f++)
             {
-                if (f < 3) Stairs("Stairs-Up-" + f, school, -25, Floors[f], 2.2f, landings[f + 1]);
-                if (f > 0) Stairs("Stairs-Down-" + f, school, -25, Floors[f], -2.2f, landings[f - 1]);
+                if (f < 3) Stairs("Stairs-Up-" + f, school, StairsX, Floors[f], StairsZ, landings[f + 1]);
+                if (f > 0) Stairs("Stairs-Down-" + f, school, StairsX, Floors[f], -StairsZ, landings[f - 1]);
             }
 
             // door portals: the ground-floor entrances and the roof door crossfade inside and outside sounds

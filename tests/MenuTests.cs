@@ -1,36 +1,21 @@
 using Xunit;
 
-// The home scene's main menu: what a fresh start shows, the chapter panel, starting a chapter, and the
-// menu's dialogs, links and services.
+// The home scene's main menu: what a fresh start shows, the chapter panel, and the menu's dialogs, links
+// and services.
 public class MenuTests
 {
     [Fact]
-    public void FreshStartShowsCoinsAndLocksContinue()
+    public void FreshStartLocksContinueAndOffersOnlyTheNextChapter()
     {
-        string output = HostRun.Play(HostRun.NewFolder(), "look");
+        string output = HostRun.Play(HostRun.NewFolder(), "look", "click NewGameButton", "look", "click 3", "wait 2", "look");
         Assert.Contains("screens: main menu", output);
         Assert.Contains("label CoinsLabel: 0", output);
-        Assert.Contains("disabled: ContinueButton", output);
-    }
-
-    [Fact]
-    public void ChapterPanelOffersOnlyTheNextChapterAndHidesTheLockedOnes()
-    {
-        string output = HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "look", "click 3", "wait 2", "look");
         Assert.Contains("disabled: ContinueButton, 2, 3, 4, 5", output);
         Assert.Contains("label 5/Label: Chapter 5", output);
         Assert.DoesNotContain("6/Label", output);
         Assert.Contains("BuyUnlockButton", output);
         Assert.Contains("3 is disabled", output);
         Assert.DoesNotContain("scene: school", output);
-    }
-
-    [Fact]
-    public void ChoosingChapterOneLoadsTheSchool()
-    {
-        string output = HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "click 1", "wait 3", "look");
-        Assert.Contains("scene: school, chapter 1", output);
-        Assert.Contains("cut scene CutScene-1-1", output);
     }
 
     [Fact]

@@ -61,18 +61,26 @@ public class ShopTests
 
         // with the unlock, every chapter's school loads its level data and spawns its NPCs
         var errors = new System.IO.StringWriter();
+        System.IO.TextWriter stderr = System.Console.Error;
         System.Console.SetError(errors);
-        for (int level = 1; level <= GameController.LEVELS_QUANTITY; level++)
+        try
         {
-            GameController.LevelIndex = level;
-            EngineLoop.LoadScene(1);
-            EngineLoop.Run(1);
-            LevelMeta meta = GameController.Instance().levelMeta;
-            int spawned = 0;
-            foreach (string tag in new[] { "NPC", "Teacher", "Target", "Senpai" })
-                foreach (GameObject npc in GameObject.FindGameObjectsWithTag(tag))
-                    if (npc.GetComponent<NpcController>() != null) spawned++;
-            Assert.Equal(meta.npcs.Length, spawned);
+            for (int level = 1; level <= GameController.LEVELS_QUANTITY; level++)
+            {
+                GameController.LevelIndex = level;
+                EngineLoop.LoadScene(1);
+                EngineLoop.Run(1);
+                LevelMeta meta = GameController.Instance().levelMeta;
+                int spawned = 0;
+                foreach (string tag in new[] { "NPC", "Teacher", "Target", "Senpai" })
+                    foreach (GameObject npc in GameObject.FindGameObjectsWithTag(tag))
+                        if (npc.GetComponent<NpcController>() != null) spawned++;
+                Assert.Equal(meta.npcs.Length, spawned);
+            }
+        }
+        finally
+        {
+            System.Console.SetError(stderr);
         }
         Assert.Equal("", errors.ToString());
     }

@@ -1,8 +1,7 @@
 // Stand-in for NGUI (Tasharen Entertainment): EventDelegate, a call to a named method of a MonoBehaviour
-// (found by reflection, missing parameters get their default value).
+// (found by reflection like SendMessage, missing parameters get their default value).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 [Serializable]
@@ -11,52 +10,15 @@ public class EventDelegate
 	MonoBehaviour mTarget;
 	string mMethodName;
 
-	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
 	void Execute()
 	{
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return;
-		MethodInfo m = FindMethod(mTarget.GetType(), mMethodName, -1);
-		if (m == null)
-		{
+		if (EngineLoop.Find(mTarget.GetType(), mMethodName) == null)
 			Debug.Log("[NGUI] EventDelegate: no method " + mMethodName + " on " + mTarget.GetType().Name);
-			return;
-		}
-		Invoke(mTarget, m, null);
-	}
-
-	/// <summary>Method by name on the type or its bases; paramCount -1 = any (fewest parameters wins).</summary>
-	internal static MethodInfo FindMethod(Type type, string name, int paramCount)
-	{
-		for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-		{
-			MethodInfo best = null;
-			foreach (MethodInfo m in t.GetMethods(Flags))
-			{
-				if (m.Name != name) continue;
-				int n = m.GetParameters().Length;
-				if (paramCount >= 0 && n != paramCount) continue;
-				if (best == null || n < best.GetParameters().Length) best = m;
-			}
-			if (best != null) return best;
-		}
-		return null;
-	}
-
-	/// <summary>Calls m on target; parameters not given get default values. Exceptions are not wrapped.</summary>
-	internal static object Invoke(object target, MethodInfo m, object[] given)
-	{
-		ParameterInfo[] ps = m.GetParameters();
-		object[] args = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++)
-		{
-			if (given != null && i < given.Length) args[i] = given[i];
-			else if (ps[i].HasDefaultValue) args[i] = ps[i].DefaultValue;
-			else if (ps[i].ParameterType.IsValueType) args[i] = Activator.CreateInstance(ps[i].ParameterType);
-		}
-		return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+		else
+			EngineLoop.Invoke(mTarget, mMethodName, null, true);
 	}
 
 	public static void Execute(List<EventDelegate> list)

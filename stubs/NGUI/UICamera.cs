@@ -2,7 +2,6 @@
 // and tests feed touches through the extra static calls Click / Press / Drag, which send OnPress, OnDrag and
 // OnClick to every MonoBehaviour on the touched object (like SendMessage) and run a UIButton's onClick.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -94,12 +93,6 @@ public class UICamera : MonoBehaviour
 	{
 		if (go == null || !go.activeInHierarchy) return;
 		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-		{
-			if (mb == null) continue;
-			MethodInfo m = EventDelegate.FindMethod(mb.GetType(), name, arg == null ? 0 : 1);
-			if (m == null && arg != null) m = EventDelegate.FindMethod(mb.GetType(), name, 0);
-			if (m == null) continue;
-			EventDelegate.Invoke(mb, m, m.GetParameters().Length == 0 ? null : new object[] { arg });
-		}
+			if (mb != null) EngineLoop.Invoke(mb, name, arg, false);
 	}
 }

@@ -81,11 +81,6 @@ namespace Prime31
 			string path = SnapshotPath(snapshotName);
 			try
 			{
-				if (!createIfMissing && !File.Exists(path))
-				{
-					Debug.Log("[PlayGames] snapshot " + snapshotName + " not saved: it does not exist");
-					return;
-				}
 				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				File.WriteAllBytes(path, data ?? new byte[0]);
 				Debug.Log("[PlayGames] snapshot saved " + snapshotName + " (" + (data == null ? 0 : data.Length) + " bytes)");

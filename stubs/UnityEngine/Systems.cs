@@ -93,11 +93,8 @@ namespace UnityEngine
         {
             get
             {
-                CultureInfo c = CultureInfo.CurrentUICulture;
-                if (c.TwoLetterISOLanguageName == "zh") return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
-                if (c.TwoLetterISOLanguageName == "iv") return SystemLanguage.English;
                 SystemLanguage l;
-                return Enum.TryParse(c.EnglishName.Split(' ')[0], out l) ? l : SystemLanguage.Unknown;
+                return Enum.TryParse(CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0], out l) ? l : SystemLanguage.Unknown;
             }
         }
         public static AsyncOperation LoadLevelAsync(int index)

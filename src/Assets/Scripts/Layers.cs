@@ -1,13 +1,5 @@
-// Physics layers of the scenes (Unity's built-in ones and the game's own, see Tags for the numbers the scripts use).
+// Physics layers of the scenes that the scripts use by name (see Tags for the numbered ones).
 public enum Layers
 {
-    Default = 0,
-    TransparentFX = 1,
-    IgnoreRaycast = 2,
-    Water = 4,
-    UI = 5,
-    AiVisualObstacles = Tags.AiVisualObstacles,
-    Npc = Tags.NpcLayer,
-    Player = Tags.PlayerLayer,
     Roof = 13
 }

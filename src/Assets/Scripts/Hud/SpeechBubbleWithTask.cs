@@ -1,14 +1,7 @@
 using UnityEngine;
 
-// The new task of the level, said in a bubble over the player ("Screens/TaskBubble", added by
-// HUD.AddTaskBubble under the HUD). After a few seconds its text moves into the HUD's task line
-// (HUD.taskLabelAnchor) and becomes HUD.taskLabel, and the HUD's task icon shows the task's icon;
-// the next task bubble fades that label out.
-// Prefab: root with this component; children (any names: Init finds them with GetComponentInChildren)
-//   "Label"  UILabel (the text) + TweenAlpha (from 1 to 0, disabled: the HUD plays it to fade the task
-//            out; added when missing)
-//   "Icon"   UISprite (the task icon, a sprite name from GetIconName)
-//   "Bubble" UITexture (the bubble's background, tinted like SpeechBubble)
+// The new task of the level, said in a bubble over the player. After a few seconds its text moves into
+// the HUD's task line and becomes HUD.taskLabel; the next task bubble fades that label out.
 public class SpeechBubbleWithTask : HudIcon
 {
     public enum Icon
@@ -48,26 +41,13 @@ public class SpeechBubbleWithTask : HudIcon
         this.text = text;
         this.icon = icon;
         transform.localScale = Vector3.one;
-        if (label == null) {
-            label = GetComponentInChildren<UILabel>();
-        }
-        if (iconSprite == null) {
-            iconSprite = GetComponentInChildren<UISprite>();
-        }
-        if (bubble == null) {
-            bubble = GetComponentInChildren<UITexture>();
-        }
         mainCamera = Camera.main;
         multiplier = (float)UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / (float)Screen.height;
         this.target = target.transform;
 
         label.text = "[000000]" + text;
-        if (iconSprite != null) {
-            iconSprite.spriteName = GetIconName(icon);
-        }
-        if (bubble != null) {
-            bubble.color = icon == Icon.gameOver ? SpeechBubble.red : SpeechBubble.yellow;
-        }
+        iconSprite.spriteName = GetIconName(icon);
+        bubble.color = icon == Icon.gameOver ? SpeechBubble.red : SpeechBubble.yellow;
         StartCoroutine(Actions.DelayCall(MoveToTaskLine, SHOW_TIME));
     }
 
@@ -89,13 +69,6 @@ public class SpeechBubbleWithTask : HudIcon
             label.transform.localScale = Vector3.one;
             label.text = text;
             label.alpha = 1;
-            if (label.GetComponent<TweenAlpha>() == null) {
-                // the HUD fades the task line out with it when the next task comes
-                TweenAlpha fade = label.gameObject.AddComponent<TweenAlpha>();
-                fade.from = 1;
-                fade.to = 0;
-                fade.enabled = false;
-            }
             hud.taskLabel = label.gameObject;
             if (hud.taskIconSprite != null) {
                 hud.taskIconSprite.spriteName = GetIconName(icon);

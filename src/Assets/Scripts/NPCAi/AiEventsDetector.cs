@@ -2,32 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// What an NPC sees and hears. Lives on the NPC's child named "AI" (found by CharacterPrefabPreferences
-// with transform.parent.FindChild("AI")), which holds:
-// - this component;
-// - the AI Animator (its runtimeAnimatorController is the wear's CharacterPrefabPreferences.aiController);
-// - a trigger SphereCollider (centre 0,1,0; Awake makes it a trigger of radius sightRadius): the units
-//   whose colliders overlap it come through OnTriggerEnter/OnTriggerExit (the unit roots' CapsuleColliders);
-// - a kinematic Rigidbody of its own, so that the sphere's triggers are not also sent to the NPC's root;
-// - tag "Untagged" (so the player's and zones' triggers ignore it) and layer 2 "Ignore Raycast"
-//   (so the player's raycasts, which use the default layers, do not hit the sphere).
-//
-// AI animator (layer 0; state names matter, "Normal State" is HashIDs.NormalState; all triggers):
-//   student graph (NPC, Target, Senpai):
-//     states: "Normal State" (NormalState, entry), "Murder State" (MurderState),
-//             "Corpse State" (CorpseState), "Dead State" (no behaviour)
-//     transitions: "Normal State"->"Murder State" on "OnMurder"; "Corpse State"->"Murder State" on "OnMurder";
-//                  "Normal State"->"Corpse State" on "OnCorpse"; Any->"Dead State" on "OnDied"
-//   teacher graph (Teacher wear; also given to the night's Targets by InitLevel5):
-//     states: "Normal State" (NormalState, entry), "Murder Teacher State" (MurderTeacherState),
-//             "Corpse Teacher State" (CorpseTeacherState), "Dead State" (no behaviour)
-//     transitions: "Normal State"->"Murder Teacher State" on "OnMurder";
-//                  "Corpse Teacher State"->"Murder Teacher State" on "OnMurder";
-//                  "Normal State"->"Corpse Teacher State" on "OnCorpse"; Any->"Dead State" on "OnDied"
-//   ("OnStrange" and "OnEscaping" lead nowhere: the strange look of the player is the event below.)
-// The detector sets "OnMurder" when the NPC sees a kill (or the player carrying a body, or a teacher
-// on a corpse sees her armed), "OnCorpse" when it sees a body that is not buried (or a witness calls
-// a teacher); NpcController.Die sets "OnDied".
+// What an NPC sees and hears. Lives on the NPC's child "AI", beside the AI animator whose triggers it sets:
+// "OnMurder" for a kill it sees, "OnCorpse" for a body that is not buried.
 public class AiEventsDetector : MonoBehaviour
 {
     public enum PlayerStrangeAppearance

@@ -1,11 +1,9 @@
 using UnityEngine;
 
-// Base of the NPC AI states (behaviours of the states of the AI animator on the NPC's "AI" child,
-// see AiEventsDetector for the graph). OnStateEnter finds the NPC the state drives.
+// Base of the NPC AI states (behaviours of the AI animator's states on the NPC's "AI" child).
+// OnStateEnter finds the NPC the state drives.
 public class BaseState : StateMachineBehaviour
 {
-    private const float LOOK_AT_PLAYER_TIME = 4f;
-
     protected AiEventsDetector aiEventsDetector;
     protected Animator anim;
     protected NpcController npcController;

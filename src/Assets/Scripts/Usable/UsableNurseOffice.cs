@@ -1,8 +1,7 @@
 using UnityEngine;
 
-// An office where an adult sits at work (the nurse, the teachers' places). The object also has a
-// trigger collider round the office: when the player comes in, the seated users look at her and one
-// of them says a phrase (at most one every talkDelay seconds).
+// An office where an adult sits at work (the nurse, the teachers' places): when the player comes in,
+// the seated users look at her and one of them says a phrase (at most one every talkDelay seconds).
 public class UsableNurseOffice : UsableTalkBench
 {
     public float talkDelay = 10f;

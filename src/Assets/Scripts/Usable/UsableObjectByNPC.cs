@@ -2,9 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// Something an NPC uses on its day schedule (NpcMeta.usableObjectAndTimeMeta names the scene object
-// that carries it). npcControllers holds its users, the value tells whether the use is paused (a dialog).
-// The subclasses move their users, animate them and count NpcController.ElapsedUsingObjTime.
+// Something an NPC uses on its day schedule. npcControllers holds its users, the value tells whether
+// the use is paused (a dialog).
 public class UsableObjectByNPC : MonoBehaviour
 {
     public const float MIN_DIST = 1.5f;

@@ -3,17 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 
 // A place where NPCs sit (or stand smoking, reading...) and chat in turns: benches, desks, the
-// smoking corner. Users walk to a free seat of `places` (this object itself when there is none),
-// settle on it with the sitAnimationType animation and count their using time while seated.
+// smoking corner.
 public class UsableTalkBench : UsableTalk
 {
     public enum SitAnimationType
     {
         sit,
-        sitDesk,
         sitDrink,
         sitComputer,
-        sitRead,
         sitWrite,
         smoke,
         nurseSit,
@@ -132,14 +129,10 @@ public class UsableTalkBench : UsableTalk
     private int SitHash() {
         HashIDs hash = HashIDs.Instance();
         switch (sitAnimationType) {
-        case SitAnimationType.sitDesk:
-            return hash.SitDesk;
         case SitAnimationType.sitDrink:
             return hash.SitDrink;
         case SitAnimationType.sitComputer:
             return hash.SitComputer;
-        case SitAnimationType.sitRead:
-            return hash.SitRead;
         case SitAnimationType.sitWrite:
             return hash.SitWrite;
         case SitAnimationType.smoke:

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// A weapon lying in the school (prefabs "Weapon/Weapon-<name>"): a root tagged "Weapon" with this
-// component and a trigger BoxCollider that the player walks into to pick it up.
-// The WeaponType values index CharacterPrefabPreferences.weapons (the weapon models in the unit's
-// hand; 0 = empty hands) and are stored as ints in the shop data's path.
+// A weapon lying in the school, that the player walks into to pick it up. The WeaponType values
+// index CharacterPrefabPreferences.weapons (0 = empty hands).
 public class Weapon : MonoBehaviour
 {
     public enum WeaponType
@@ -127,12 +125,10 @@ public class Weapon : MonoBehaviour
         PlayerController player = victim as PlayerController;
         if (npc != null) {
             npc.Die(duration);
-        } else if (player != null) {
+        } else {
             player.StopDragOnDeath();
             player.IsInputEnabled = false;
             player.IsAlive = false;
-        } else {
-            victim.IsAlive = false;
         }
 
         killer.StartCoroutine(Actions.DelayCall(() => {

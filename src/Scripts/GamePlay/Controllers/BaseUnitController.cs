@@ -2,11 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 // Base of PlayerController and NpcController.
-// The unit's root holds this component; its children are:
-// - the wear objects listed in characterWear (one active at a time, chosen by appearanceIndex),
-//   each with an Animator and a CharacterPrefabPreferences that forwards OnAnimatorIK, FootStep
-//   and AnimationAudio (animation events) here;
-// - a child with CharacterSound (and its AudioSource).
 public class BaseUnitController : MonoBehaviour
 {
     public const float HEAD_IK_LOOKAT_WEIGHT = 0.85f;
@@ -154,63 +149,11 @@ public class BaseUnitController : MonoBehaviour
         }
     }
 
-    // Animation event that names a sound of the clip (smoking, drinking, typing, hits...).
+    // Animation event that names a sound clip of Sounds/actions.
     public void AnimationAudio(string clip) {
-        if (characterSound == null || string.IsNullOrEmpty(clip)) {
-            return;
-        }
-        switch (clip.ToLowerInvariant()) {
-        case "smoke":
-            characterSound.PlaySmoking();
-            break;
-        case "drink":
-            characterSound.PlayDrinking();
-            break;
-        case "type":
-            characterSound.PlayTyping();
-            break;
-        case "dig":
-            characterSound.PlayDigGrave();
-            break;
-        case "pick_weapon":
-            characterSound.PlayPickWeapon();
-            break;
-        case "pick_body":
-            characterSound.PlayPickBody();
-            break;
-        case "drop_body":
-            characterSound.PlayDropBody();
-            break;
-        case "hit_knife":
-            characterSound.PlayHitKnife();
-            break;
-        case "hit_bat":
-            characterSound.PlayHitBat();
-            break;
-        case "hit_shovel":
-            characterSound.PlayHitShovel();
-            break;
-        case "hit_katana":
-            characterSound.PlayHitKatana();
-            break;
-        case "hit_axe":
-            characterSound.PlayHitAxe();
-            break;
-        case "hit_hammer":
-            characterSound.PlayHitHammer();
-            break;
-        case "hit_crowbar":
-            characterSound.PlayHitCrowbar();
-            break;
-        case "hit_screwdriver":
-            characterSound.PlayHitScrewdrive();
-            break;
-        default:
-            AudioClip audioClip = Resources.Load("Sounds/actions/" + clip) as AudioClip;
-            if (audioClip != null && characterSound.audioSource != null) {
-                characterSound.audioSource.PlayOneShot(audioClip, characterSound.masterVolume);
-            }
-            break;
+        AudioClip audioClip = Resources.Load("Sounds/actions/" + clip) as AudioClip;
+        if (audioClip != null) {
+            characterSound.audioSource.PlayOneShot(audioClip, characterSound.masterVolume);
         }
     }
 }

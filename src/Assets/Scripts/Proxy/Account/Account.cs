@@ -6,9 +6,7 @@ using System.Xml.Serialization;
 using Prime31;
 using UnityEngine;
 
-// The player's progress and settings.
-// Progress (AccountStorableData) is kept as XML in one PlayerPrefs key and, when signed in to
-// Play Games, in a cloud snapshot too. Settings (AccountStorablePrefs) live in their own PlayerPrefs keys.
+// The player's progress (in PlayerPrefs and, when signed in to Play Games, a cloud snapshot) and settings.
 public static class Account
 {
 	public enum CameraStyle

@@ -55,8 +55,7 @@ public static class AdsController
 
 		Account.Coins += REWARD_COINS;
 		HUD hud = HUD.Instance();
-		if (hud != null && hud.coinsLabel != null && hud.coinsLabel.parent != null
-			&& hud.coinsPlusLabel != null && hud.coinsPlusLabel.GetComponent<TweenPosition>() != null)
+		if (hud != null)
 			hud.ShowAddCoins(REWARD_COINS);
 	}
 }

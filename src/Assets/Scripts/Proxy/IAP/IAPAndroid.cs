@@ -52,20 +52,13 @@ public class IAPAndroid
 
 	void Init()
 	{
-		GoogleIABManager.billingNotSupportedEvent += OnBillingNotSupported;
 		GoogleIABManager.queryInventorySucceededEvent += OnQueryInventorySucceeded;
-		GoogleIABManager.queryInventoryFailedEvent += OnQueryInventoryFailed;
 		GoogleIABManager.purchaseSucceededEvent += OnPurchaseSucceeded;
 		GoogleIABManager.purchaseFailedEvent += OnPurchaseFailed;
 		GoogleIABManager.consumePurchaseSucceededEvent += OnConsumeSucceeded;
 
 		GoogleIAB.init(PUBLIC_KEY);
 		GoogleIAB.queryInventory(SKUS);
-	}
-
-	void OnBillingNotSupported(string error)
-	{
-		Debug.Log("IAP: billing not supported: " + error);
 	}
 
 	void OnQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
@@ -83,11 +76,6 @@ public class IAPAndroid
 
 		if (OnInventoryFetched != null)
 			OnInventoryFetched(inventory);
-	}
-
-	void OnQueryInventoryFailed(string error)
-	{
-		Debug.Log("IAP: inventory query failed: " + error);
 	}
 
 	void OnPurchaseSucceeded(GooglePurchase purchase)
