@@ -31,9 +31,21 @@ public static partial class World
     // The player's body animations, as far as the scripts look at them: PlayerController only turns her in
     // the idle and walking states, so the one-off clips it plays (sitting, kissing, carrying, pushing) go
     // back to "Idle" when they are over (and their bool, if any, is off).
+    // An NPC's body has only its talk layer (1): NpcController.Talk sets "Talk", the talk state picks one of
+    // the talk animations (TalkRandomizer) and lasts while the bool is on; UsableTalkCircle looks at it.
     internal static class Body
     {
         public static readonly RuntimeAnimatorController Player = Graph("PlayerBody");
+        public static readonly RuntimeAnimatorController Npc = NpcGraph();
+
+        static RuntimeAnimatorController NpcGraph()
+        {
+            RuntimeAnimatorController c = new RuntimeAnimatorController { name = "NpcBody" };
+            c.AddState(1, "Idle");
+            c.AddState(1, "Talk", ScriptableObject.CreateInstance<TalkRandomizer>(), Clip(0, "Talk"));
+            c.AddTransition("Idle", "Talk", "Talk");
+            return c;
+        }
 
         public static RuntimeAnimatorController Graph(string name)
         {
@@ -60,7 +72,7 @@ public static partial class World
 }
 
 // A one-off body clip: plays for its time (real seconds), stays while one of its bools is on, then
-// the body goes back to "Idle".
+// the body goes back to "Idle" (of the clip's layer).
 public class WorldBodyClip : StateMachineBehaviour
 {
     public float seconds = 1;
@@ -77,6 +89,6 @@ public class WorldBodyClip : StateMachineBehaviour
         elapsed += Time.deltaTime;
         if (elapsed < seconds) return;
         foreach (string b in holdWhile) if (animator.GetBool(b)) return;
-        animator.Play("Idle");
+        animator.Play("Idle", layerIndex);
     }
 }

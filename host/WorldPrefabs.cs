@@ -130,7 +130,8 @@ public static partial class World
 
     // An NPC: NpcController with its NavMeshAgent (walks the schedule), the solid capsule that the player's
     // trigger and the NPCs' eyes meet, the AI child (AiEventsDetector, its sight trigger and the AI animator
-    // whose graph the active wear's aiController gives), the voice and one wear child per WearTypes.
+    // whose graph the active wear's aiController gives), the voice and one wear child per WearTypes (their
+    // bodies' graph: Body.Npc).
     static GameObject BuildNpc()
     {
         GameObject go = new GameObject("NPC-Default");
@@ -159,6 +160,7 @@ public static partial class World
         npc.characterWear = new GameObject[WearCount];
         for (int i = 0; i < WearCount; i++)
             npc.characterWear[i] = Wear(go, i, false, i == (int)CharacterPrefabPreferences.WearTypes.teacher ? Ai.Teacher : Ai.Student);
+        foreach (GameObject w in npc.characterWear) w.GetComponent<Animator>().runtimeAnimatorController = Body.Npc;
         return go;
     }
 

@@ -1,8 +1,8 @@
 // The objects NPCs use on their day schedules (NpcController finds them by the names the level data
 // gives): talk circles, benches and desks, the staff room, the teachers' places, the nurse's office,
 // the kissing spots. Every name any level's schedule uses is built, with the kind its name says; the
-// talk circles get phrases for the NPCs that meet there and a "-witness" twin (InitLevel3 swaps it in
-// when witnesses of a former chapter gossip there).
+// talk circles get phrases for the NPCs that meet there (the plain ones, for whoever's turn it is) and a
+// "-witness" twin (InitLevel3 swaps it in when witnesses of a former chapter gossip there).
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
@@ -73,7 +73,7 @@ public static partial class World
                 if (!Places.TryGetValue(u.Key, out p)) p = SparePlace(u.Key, spare++);
                 Vector3 pos = new Vector3(p[0], p[1], p[2]);
                 GameObject go = BuildOne(u.Key, holder, pos, p[3], u.Value);
-                if (go.GetComponent<UsableTalkCircleAdvanced>() != null && !u.Key.StartsWith("KissingSpot"))
+                if (u.Key.StartsWith("Talk-Circle"))
                     Circle(u.Key + "-witness", holder, pos, p[3], u.Value, true);
             }
         }
@@ -99,8 +99,7 @@ public static partial class World
             if (name.StartsWith("Talk-Circle") || name.StartsWith("KissingSpot"))
                 return Circle(name, parent, pos, rotY, ids, false);
             if (name.StartsWith("TeachersPlace"))
-                return Office<UsableTeachersPlace>(name, parent, pos, rotY, 1, UsableTalkBench.SitAnimationType.sit, 14, 6,
-                    "ui.dialogreplies.170", "ui.dialogreplies.171", "ui.dialogreplies.172");
+                return Office<UsableTeachersPlace>(name, parent, pos, rotY, 1, UsableTalkBench.SitAnimationType.sit, 14, 6);
             if (name.StartsWith("Nurse"))
                 return Office<UsableNurseOffice>(name, parent, pos, rotY, 1, UsableTalkBench.SitAnimationType.nurseSit, 5, 5, "ui.dialogreplies.14");
             if (name.StartsWith("StaffRoom"))
@@ -114,19 +113,34 @@ public static partial class World
             return Bench(name, parent, pos, rotY, 3, UsableTalkBench.SitAnimationType.sit);
         }
 
-        // NPCs stand round the centre and talk in turns (TalkCirclePhrase: who says what)
+        // the plain circles (UsableTalkCircle): whoever's turn it is says the next phrase
+        static readonly string[] PlainCircles = { "Talk-Circle_id1", "Talk-Circle_id5" };
+
+        static readonly string[] Chat = { "ui.talkcircle.phrase.1", "ui.talkcircle.phrase.2", "ui.talkcircle.phrase.3", "ui.talkcircle.phrase.4" };
+
+        // NPCs stand round the centre and talk in turns (the others' TalkCirclePhrase: who says what)
         static GameObject Circle(string name, GameObject parent, Vector3 pos, float rotY, List<int> ids, bool witness)
         {
             GameObject go = Node(name, parent, pos, rotY);
-            UsableTalkCircleAdvanced c = go.AddComponent<UsableTalkCircleAdvanced>();
-            c.center = Node("center", go, 0, 0, 0);
+            GameObject center = Node("center", go, 0, 0, 0);
             int points = Mathf.Max(2, Mathf.Min(ids.Count, 6));
-            c.patrolWayPoints = new GameObject[points];
+            GameObject[] wayPoints = new GameObject[points];
             for (int i = 0; i < points; i++)
             {
                 float a = i * 2 * Mathf.PI / points;
-                c.patrolWayPoints[i] = Node("point-" + i, go, Mathf.Sin(a) * 1.2f, 0, Mathf.Cos(a) * 1.2f);
+                wayPoints[i] = Node("point-" + i, go, Mathf.Sin(a) * 1.2f, 0, Mathf.Cos(a) * 1.2f);
             }
+            if (!witness && System.Array.IndexOf(PlainCircles, name) >= 0)
+            {
+                UsableTalkCircle plain = go.AddComponent<UsableTalkCircle>();
+                plain.center = center;
+                plain.patrolWayPoints = wayPoints;
+                plain.phrases = Chat;
+                return go;
+            }
+            UsableTalkCircleAdvanced c = go.AddComponent<UsableTalkCircleAdvanced>();
+            c.center = center;
+            c.patrolWayPoints = wayPoints;
             List<TalkCirclePhrase> phrases = new List<TalkCirclePhrase>();
             for (int i = 0; i < Mathf.Max(ids.Count, 1); i++)
             {
@@ -151,7 +165,7 @@ public static partial class World
             GameObject go = Node(name, parent, pos, rotY);
             UsableTalkBench b = Seats(go.AddComponent<UsableTalkBench>(), go, seats);
             b.sitAnimationType = type;
-            b.phrases = new string[] { "ui.talkcircle.phrase.1", "ui.talkcircle.phrase.2", "ui.talkcircle.phrase.3", "ui.talkcircle.phrase.4" };
+            b.phrases = Chat;
             return go;
         }
 

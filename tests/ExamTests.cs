@@ -3,7 +3,7 @@ using Xunit;
 // The exam of an odd chapter: sitting at the player's desk in chapter 1.
 public class ExamTests
 {
-    // The seeded engine draws the questions "Which gas...?" (answer 3), "7 x 8" (2) and "Romeo and Juliet" (1);
+    // The seeded engine draws the questions "Which gas...?" (answer 3), "Romeo and Juliet" (1) and "hexagon" (2);
     // the answers given are 3, 1, 1: a mark of 2 of 3.
     [Fact]
     public void TheDeskOpensTheExamOnceItsMarkGivesCoinsAndThePlayerStandsUp()
@@ -25,9 +25,9 @@ public class ExamTests
         Assert.Contains("label HudCoinsLabel: 2", looks[2]);
         Assert.Contains("label HudCoinsPlusLabel: +2", looks[2]);
         Assert.Contains("label ExamPageLabel: 2", looks[3]);
-        Assert.Contains("label Answer-1/Label: 54 (chosen)", looks[3]);
-        Assert.Contains("label Answer-2/Label: 56 (correct)", looks[3]);
         Assert.Contains("label ExamPageLabel: 3", looks[4]);
+        Assert.Contains("label Answer-1/Label: Five (chosen)", looks[4]);
+        Assert.Contains("label Answer-2/Label: Six (correct)", looks[4]);
         Assert.Contains("player at 9 0 10.7", output);
         Assert.Contains("screens: HUD\n", looks[5]);
         Assert.Contains("screens: HUD\n", looks[6]);

@@ -4,8 +4,9 @@ using Xunit;
 // NPCs of chapter 1: talk, hearing, remarks on the player's weapon, witnesses and the teacher.
 public class NpcTests
 {
-    // At the gate nobody is in hearing; by the yard circle Eriko's circle talk is heard and Shinji answers each
-    // talk with his next dialog reply (his level data holds one, so the turn comes back to it).
+    // At the gate nobody is in hearing; by the yard circle (a plain one, where Eriko and Shinji say its phrases in
+    // turns: at 20 s Eriko the third) her talk is heard, and Shinji answers each talk with his next dialog reply (his
+    // level data holds one, so the turn comes back to it).
     [Fact]
     public void NpcsAnswerInTurnAndAreHeardOnlyNearby()
     {
@@ -16,8 +17,8 @@ public class NpcTests
         Assert.DoesNotContain("bubble NPC", looks[0]);
         Assert.Contains("action: dialog", looks[1]);
         Assert.Contains("label ActionLabel: Shinji", looks[1]);
+        Assert.Contains("bubble NPC-Default(Clone)Eriko: Someone disappeared yesterday.", looks[1]);
         Assert.Contains(reply, looks[2]);
-        Assert.Contains("bubble NPC-Default(Clone)Eriko: Did you hear about the new girl?", looks[2]);
         Assert.DoesNotContain(reply, looks[3]);
         Assert.Contains(reply, looks[4]);
         Assert.DoesNotContain("bubble NPC", looks[5]);

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): Animator with parameters, states, transitions, state machine
-// behaviours and plain root motion; NavMeshAgent moving straight to its destination.
+// Stand-in for the Unity engine (UnityEngine): Animator with parameters, layers of states, transitions, state
+// machine behaviours and plain root motion; NavMeshAgent moving straight to its destination.
 using System;
 using System.Collections.Generic;
 
@@ -9,18 +9,22 @@ namespace UnityEngine
     public enum AvatarIKGoal { LeftHand = 2, RightHand }
 
     public class Avatar : Object { }
-    class AnimState { public string name; public int hash; public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); }
+    class AnimState { public string name; public int hash, layer; public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); }
     class AnimTransition { public string from, to; public int param; }
 
     public class RuntimeAnimatorController : Object
     {
         internal List<AnimState> states = new List<AnimState>();
         internal List<AnimTransition> transitions = new List<AnimTransition>();
-        // not Unity API: the host fills a controller with states (first = entry) and transitions; every Animator
-        // given this controller gets its own copies of the behaviours
+        // not Unity API: the host fills a controller with states (a layer's first = its entry) and transitions (in
+        // the layer of the state they lead to); every Animator given this controller gets its own copies of the behaviours
         public void AddState(string name, params StateMachineBehaviour[] behaviours)
         {
-            AnimState s = new AnimState { name = name, hash = Animator.StringToHash(name) };
+            AddState(0, name, behaviours);
+        }
+        public void AddState(int layer, string name, params StateMachineBehaviour[] behaviours)
+        {
+            AnimState s = new AnimState { name = name, hash = Animator.StringToHash(name), layer = layer };
             s.behaviours.AddRange(behaviours);
             states.Add(s);
         }
@@ -56,13 +60,16 @@ namespace UnityEngine
             {
                 if (ReferenceEquals(controller, value)) return;
                 controller = value;
-                current = null;
                 states = new List<AnimState>();
                 transitions = new List<AnimTransition>();
+                int layers = 1;
+                if (value != null) foreach (AnimState s in value.states) layers = Math.Max(layers, s.layer + 1);
+                current = new AnimState[layers];
+                time = new float[layers];
                 if (value == null) return;
                 foreach (AnimState s in value.states)
                 {
-                    AnimState n = new AnimState { name = s.name, hash = s.hash };
+                    AnimState n = new AnimState { name = s.name, hash = s.hash, layer = s.layer };
                     foreach (StateMachineBehaviour b in s.behaviours)
                     {
                         StateMachineBehaviour nb = (StateMachineBehaviour)EngineLoop.ShallowCopy(b);
@@ -84,8 +91,8 @@ namespace UnityEngine
         HashSet<int> triggers = new HashSet<int>();
         List<AnimState> states = new List<AnimState>();
         List<AnimTransition> transitions = new List<AnimTransition>();
-        AnimState current;
-        float time;
+        AnimState[] current = new AnimState[1];   // by layer
+        float[] time = new float[1];
         static readonly int SpeedHash = StringToHash("Speed");
 
         public static int StringToHash(string name)
@@ -118,39 +125,41 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Play(stateNameHash, layer, normalizedTime, null); }
         void Play(int hash, int layer, float t, string name)
         {
-            AnimState s = states.Find(x => x.hash == hash) ?? new AnimState { name = name, hash = hash };
+            AnimState s = states.Find(x => x.hash == hash && (layer < 0 || x.layer == layer))
+                ?? new AnimState { name = name, hash = hash, layer = Math.Max(layer, 0) };
             Enter(s);
-            time = float.IsNegativeInfinity(t) ? 0f : t;
+            time[s.layer] = float.IsNegativeInfinity(t) ? 0f : t;
         }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(layerIndex); }
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
             foreach (AnimState s in states) foreach (StateMachineBehaviour b in s.behaviours) if (b is T) return (T)b;
             return null;
         }
-        AnimatorStateInfo Info()
+        AnimatorStateInfo Info(int layer)
         {
-            return new AnimatorStateInfo { hash = current == null ? 0 : current.hash, time = time };
+            if (layer >= current.Length) return new AnimatorStateInfo();
+            return new AnimatorStateInfo { hash = current[layer] == null ? 0 : current[layer].hash, time = time[layer] };
         }
 
         void Enter(AnimState s)
         {
-            if (current != null) Call(current, 2);
-            current = s;
-            time = 0f;
+            if (current[s.layer] != null) Call(current[s.layer], 2);
+            current[s.layer] = s;
+            time[s.layer] = 0f;
             Call(s, 0);
         }
 
         void Call(AnimState s, int what)
         {
-            AnimatorStateInfo info = Info();
+            AnimatorStateInfo info = Info(s.layer);
             foreach (StateMachineBehaviour b in s.behaviours.ToArray())
             {
                 try
                 {
-                    if (what == 0) b.OnStateEnter(this, info, 0);
-                    else if (what == 1) b.OnStateUpdate(this, info, 0);
-                    else b.OnStateExit(this, info, 0);
+                    if (what == 0) b.OnStateEnter(this, info, s.layer);
+                    else if (what == 1) b.OnStateUpdate(this, info, s.layer);
+                    else b.OnStateExit(this, info, s.layer);
                 }
                 catch (Exception e) { Debug.LogException(e); }
             }
@@ -159,18 +168,25 @@ namespace UnityEngine
         internal void Tick(float dt)
         {
             dt *= speed;
-            if (current == null && states.Count > 0) Enter(states[0]);
+            foreach (AnimState s in states) if (current[s.layer] == null) Enter(s);
+            int moved = 0;   // layers that took a transition this frame
             foreach (AnimTransition t in transitions)
             {
-                if (t.from != null && (current == null || t.from != current.name)) continue;
-                if (current != null && t.to == current.name) continue;
+                AnimState target = states.Find(x => x.name == t.to);
+                int l = target == null ? 0 : target.layer;
+                if ((moved & 1 << l) != 0) continue;
+                AnimState cur = current[l];
+                if (t.from != null && (cur == null || t.from != cur.name)) continue;
+                if (cur != null && t.to == cur.name) continue;
                 bool fire = triggers.Remove(t.param) || GetBool(t.param);
                 if (!fire) continue;
-                AnimState target = states.Find(x => x.name == t.to);
-                if (target != null) { Enter(target); break; }
+                if (target != null) { Enter(target); moved |= 1 << l; }
             }
-            time += dt;
-            if (current != null) Call(current, 1);
+            for (int l = 0; l < current.Length; l++)
+            {
+                time[l] += dt;
+                if (current[l] != null) Call(current[l], 1);
+            }
             if (destroyed || !isActiveAndEnabled) return;
 
             float sp = GetFloat(SpeedHash);
@@ -188,8 +204,8 @@ namespace UnityEngine
 
         internal override void AfterClone(Component source, Dictionary<object, object> map)
         {
-            current = null;
-            time = 0f;
+            current = new AnimState[current.Length];
+            time = new float[time.Length];
             foreach (AnimState s in states)
                 for (int i = 0; i < s.behaviours.Count; i++)
                 {
