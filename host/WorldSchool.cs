@@ -63,13 +63,16 @@ public static partial class World
         static void Building()
         {
             GameObject school = Node("School", null, 0, 0, 0);
-            // the roof slab (layer Roof: the rain stops under it) and the floors (tag Floor: footsteps inside)
+            // the roof slab (layer Roof: the rain stops under it) and the floors (tag Floor: footsteps inside);
+            // the floors and the roof's twin slab on layer AiVisualObstacles: NPCs do not see through them
             GameObject roof = Node("Roof", school, 0, Floors[3] - 0.5f, 5);
             roof.layer = (int)Layers.Roof;
             Box(roof, 60, 0.5f, 60, false);
+            Box(Node("RoofSightBlock", roof, 0, 0, 0), 60, 0.5f, 60, false).gameObject.layer = Tags.AiVisualObstacles;
             for (int f = 0; f < 3; f++)
             {
                 GameObject floor = Node("Floor-" + f, school, 0, Floors[f] - 0.5f, 5, 0, Tags.Floor);
+                floor.layer = Tags.AiVisualObstacles;
                 Box(floor, 60, 0.5f, 60, false);
             }
 

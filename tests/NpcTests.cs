@@ -43,4 +43,19 @@ public class NpcTests
         Assert.Contains("label DialogLabelText: A teacher caught you!", looks[13]);
         Assert.Contains("disabled: ResumeButton", looks[13]);
     }
+
+    // Rika killed on the roof after lessons and carried over the cafe: senpai, in the cafe a floor below, does not
+    // see it through the roof; carried down into the cafe, she does.
+    [Fact]
+    public void NpcsDoNotSeeThroughFloors()
+    {
+        string[] looks = PlayTests.Looks(HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "click 1", "wait 3",
+            "key Escape", "walk Weapon", "click ActionButton", "walk Talk-Circle_Roof_id2", "wait 135", "walk Target",
+            "wait 0.5", "click ActionButton", "wait 3.5", "click ActionButton", "wait 5", "walk camera-1", "wait 3", "look",
+            "walk Cafe", "wait 1", "look"));
+        Assert.Contains("afterLessons", looks[0]);
+        Assert.Contains("action: dontdrag", looks[0]);
+        Assert.DoesNotContain("Senpai saw everything", looks[0]);
+        Assert.Contains("label DialogLabelText: Senpai saw everything and ran away!", looks[1]);
+    }
 }

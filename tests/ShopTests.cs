@@ -28,6 +28,25 @@ public class ShopTests
         Assert.Contains("disabled: ContinueButton, ShopBuyButton", output);
     }
 
+    // The shop opened from the menu closes back to the menu (by its button or Escape); opened at the home's
+    // mirror, it closes back to play.
+    [Fact]
+    public void ShopClosesBackToWhereItWasOpened()
+    {
+        string folder = HostRun.NewFolder();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "playerprefs.json"), "{\"ints\":{\"levelsPassed\":1}}");
+        string output = HostRun.Play(folder, "click CustomizeButton", "click ShopCloseButton", "look", "click CustomizeButton",
+            "key Escape", "look", "click ContinueButton", "wait 1", "walk ShopZone", "click ActionButton", "look",
+            "click ShopCloseButton", "look");
+        string[] looks = PlayTests.Looks(output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("screens: main menu\n", looks[0]);
+        Assert.Contains("screens: main menu\n", looks[1]);
+        Assert.Contains("screens: shop\n", looks[2]);
+        Assert.Contains("screens: HUD\n", looks[3]);
+        Assert.Contains("action: change", looks[3]);
+    }
+
     [Fact]
     public void UnpaidUnlockLeavesChaptersSixToNineLocked()
     {
@@ -58,6 +77,11 @@ public class ShopTests
         Assert.False(Account.IsAdsEnabled);
         GameController.LevelIndex = 7;
         Assert.Equal(7, GameController.LevelIndex);
+        // the last chapter passed unlocks the 'completegame' items: the shop offers to put them on
+        Account.LevelsPassed = GameController.LEVELS_QUANTITY;
+        Game.Execute("click CustomizeButton");
+        Game.Execute("click ShopItem-23");
+        Assert.Contains("label BuyCenterLabel: Put on", Game.Execute("look"));
 
         // with the unlock, every chapter's school loads its level data and spawns its NPCs
         var errors = new System.IO.StringWriter();

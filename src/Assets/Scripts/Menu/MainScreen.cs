@@ -135,6 +135,8 @@ public class MainScreen : MonoBehaviour
     public void StopShopping()
     {
         SoundController.PlayButtonClick();
+        // opened from the menu (Customize): back to the menu as it was
+        if (gameObject.activeSelf) { this.shopPanel.SetActive(false); return; }
         Camera.main.GetComponent<FancyCamera>().enabled = true;
         this.shopMarker.SetActive(true);
         this.player.IsInputEnabled = true;

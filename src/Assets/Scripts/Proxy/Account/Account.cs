@@ -94,6 +94,11 @@ public static class Account
 		set
 		{
 			Data.levelsPassed = value;
+			// the last chapter passed unlocks the 'completegame' items
+			if (value >= GameController.LEVELS_QUANTITY)
+				foreach (ShopItemData item in ShopScreen.GetShopMeta().shopItemData)
+					if (item.currencyType == ShopItemData.CurrencyType.completegame && !Data.ownedShopItems.Contains(item.id))
+						Data.ownedShopItems.Add(item.id);
 			Save();
 		}
 	}
