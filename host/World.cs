@@ -9,7 +9,8 @@ using UnityEngine.Audio;
 public static partial class World
 {
     // seconds of each GameController.DaySchedule step: beforeLessons, lessons, afterLessons, timeGoHome, dayEnd
-    public static readonly int[] DaySchedule = { 60, 120, 60, 30, 10 };
+    // (360 s: chapter 5, with its far shovel and two rivals, is passed by about 330 s; its storm is first remarked on at 300 s)
+    public static readonly int[] DaySchedule = { 60, 120, 60, 90, 30 };
 
     // ---------- small helpers ----------
     internal static GameObject Node(string name, GameObject parent, float x, float y, float z, float rotY = 0, string tag = null)

@@ -87,8 +87,9 @@ public static partial class World
             for (int i = 0; i < doors.Length; i++) Portal("DoorPortal Floor-1 (" + i + ")", doors[i]);
             Portal("DoorPortal Roof (3)", new Vector3(-20, Floors[3], 0));
 
-            // classroom (ground floor, north): the player's desk (exam on school chapters)
-            Desk("PlayersDesk", Tags.PlayersDesk, new Vector3(9, 0, 12));
+            // classroom (ground floor, north): the player's desk (exam on school chapters), near enough to the
+            // teacher's place (TeachersPlace-1) that she hears his remark on her mark
+            Desk("PlayersDesk", Tags.PlayersDesk, new Vector3(5, 0, 14));
             // tea room on the second floor (ConfessChapter2 seats the player at -0.52, 24.05, 23.7)
             Desk("TeaDesk", Tags.TeaDesk, new Vector3(-3.5f, Floors[2], 23.7f));
             Node("TableCameraAnchor", null, -0.5f, Floors[2] + 2.2f, 20.5f).transform.rotation = Quaternion.Euler(20, 0, 0);

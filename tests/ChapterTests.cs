@@ -79,7 +79,7 @@ public class ChapterTests
     [Fact]
     public void TheDayRunningOutEndsTheGame()
     {
-        string output = HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "click 1", "wait 3", "key Escape", "wait 290", "look");
+        string output = HostRun.Play(HostRun.NewFolder(), "click NewGameButton", "click 1", "wait 3", "key Escape", "wait 370", "look");
         Assert.Contains("label DialogLabelText: The day is over. Senpai went home...", output);
         Assert.Contains("screens: HUD, pause, message", output);
         Assert.Contains("disabled: ResumeButton", output);

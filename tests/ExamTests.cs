@@ -15,7 +15,7 @@ public class ExamTests
             "click ExamDoneButton", "click DialogButton1", "wait 1", "click ActionButton", "wait 2", "where", "look",
             "click ActionButton", "wait 2", "look", "click ActionButton", "wait 1", "walk Talk-Circle_id5");
         string[] looks = PlayTests.Looks(output);
-        Assert.Contains("player at 9 0 11.6", output);
+        Assert.Contains("player at 5 0 13.6", output);
         Assert.Contains("screens: HUD, exam\n", looks[0]);
         Assert.Contains("label QuestionLabel: Which gas do plants take in from the air?", looks[0]);
         Assert.Contains("label ExamPageLabel: 1", looks[0]);
@@ -28,7 +28,7 @@ public class ExamTests
         Assert.Contains("label Answer-1/Label: 54 (chosen)", looks[3]);
         Assert.Contains("label Answer-2/Label: 56 (correct)", looks[3]);
         Assert.Contains("label ExamPageLabel: 3", looks[4]);
-        Assert.Contains("player at 9 0 10.7", output);
+        Assert.Contains("player at 5 0 12.7", output);
         Assert.Contains("screens: HUD\n", looks[5]);
         Assert.Contains("screens: HUD\n", looks[6]);
         Assert.Contains("walked to Talk-Circle_id5", output);
