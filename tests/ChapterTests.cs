@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 
 // Chapters played as a user plays them: chapter 1 passed (shovel, kill, bury, confess), the ways to lose
-// it (an innocent killed before a teacher: NpcTests), and the nightmare chapter 2 once chapter 1 is passed.
+// it (an innocent killed before a teacher: NpcTests), the nightmare chapter 2 once chapter 1 is passed, and chapter 5.
 public class ChapterTests
 {
     static readonly string[] Start = { "click NewGameButton", "click 1", "wait 3", "key Escape", "walk Weapon", "click ActionButton" };
@@ -74,6 +74,28 @@ public class ChapterTests
         Assert.Contains("scene: home, coins 300, chapters passed 2", output);
         // chapter 3: in the lesson, the rival calls out when the girl comes close to senpai
         Assert.Contains("bubble NPC-Default(Clone)Angelina: Senpai! Wait for me!", output);
+    }
+
+    // Chapter 5 within the day: grave_04 dug before lessons end, Sakura killed on the roof after lessons and buried,
+    // the grave dug open again for Kyoko, killed as she waits to go home; the storm is remarked on at 301 s.
+    [Fact]
+    public void ChapterFivePassedInTheDayWithBothRivalsBuried()
+    {
+        string folder = HostRun.NewFolder();
+        File.WriteAllText(Path.Combine(folder, "playerprefs.json"), "{\"ints\":{\"levelsPassed\":4}}");
+        string output = HostRun.Play(folder, "click ContinueButton", "wait 3", "click ActionButton", "wait 3", "click SkipButton",
+            "walk Weapon-shovel(Clone)", "click ActionButton", "walk grave_04", "click ActionButton", "wait 5",
+            "walk Talk-Circle_Roof_id2", "wait 5", "walk Sakura", "wait 3", "walk Sakura", "click ActionButton", "wait 3.5",
+            "click ActionButton", "wait 2", "walk grave_04", "click ActionButton", "wait 2.5", "click ActionButton", "wait 5",
+            "click ActionButton", "wait 5", "walk Kyoko", "click ActionButton", "wait 3.5", "click ActionButton", "wait 2",
+            "walk grave_04", "click ActionButton", "wait 2.5",
+            // a step away, or the action would take up Sakura's body again instead of closing the grave
+            "touch Joystick 640 360", "drag Joystick 440 360", "wait 1", "untouch Joystick", "walk grave_04",
+            "click ActionButton", "wait 5", "look", "walk Senpai", "click ActionButton", "look");
+        Assert.Contains("bubble Player(Clone): Nobody goes out in this rain.", output);
+        Assert.Contains("bubble Player(Clone): Now confess to Senpai!", output);
+        Assert.Contains("Chapter 5 passed: +500 coins", output);
+        Assert.Contains("day time 325 s (not in progress), coins 500, chapters passed 5", output);
     }
 
     [Fact]
