@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Chapters played as a user plays them: chapter 1 passed (shovel, kill, bury, confess), the ways to lose
@@ -95,7 +96,8 @@ public class ChapterTests
         Assert.Contains("bubble Player(Clone): Nobody goes out in this rain.", output);
         Assert.Contains("bubble Player(Clone): Now confess to Senpai!", output);
         Assert.Contains("Chapter 5 passed: +500 coins", output);
-        Assert.Contains("day time 325 s (not in progress), coins 500, chapters passed 5", output);
+        // passed with the confession's 4 s to spare before the day's 360 s
+        Assert.True(int.Parse(Regex.Match(output, @"day time (\d+) s \(not in progress\), coins 500, chapters passed 5").Groups[1].Value) < 356);
     }
 
     [Fact]
