@@ -13,7 +13,9 @@ public class DisableForPlatform : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		if (platform == Platform.android)
+		if (platform == Platform.android && Application.platform == RuntimePlatform.Android
+			|| platform == Platform.ios && Application.platform == RuntimePlatform.IPhonePlayer
+			|| platform == Platform.pc && !Application.isMobilePlatform)
 		{
 			gameObject.SetActive(false);
 		}

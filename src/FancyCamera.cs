@@ -176,7 +176,7 @@ public class FancyCamera : MonoBehaviour
 			
 			RaycastHit _hit;
 			Physics.SphereCast(
-				new Ray(head.position, helper.position), 
+				new Ray(head.position, helper.position - head.position), 
 				RAY_OFFSET,
 				out _hit,
 				distance,

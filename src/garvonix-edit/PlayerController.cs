@@ -347,9 +347,10 @@ public class PlayerController : BaseUnitController {
 			return;
 		}
 		if (actionButtonState == ActionButtonState.target || actionButtonState == ActionButtonState.pushRoof) {
+			ActionButtonState previousState = actionButtonState;
 			actionButtonState = ActionButtonState.dialog;
 			OnActionButtonClick ();
-			actionButtonState = ActionButtonState.target;
+			actionButtonState = previousState;
 		} else {
 			OnActionButtonClick ();
 		}
@@ -817,7 +818,7 @@ public class PlayerController : BaseUnitController {
 	private void DropWeapon (Weapon.WeaponType index) {
 		string path = Weapon.WeaponResourcePath (index);
 		if (path != string.Empty) {
-			Instantiate (Resources.Load (path), cachedTransform.position + cachedTransform.forward * 0.5f + cachedTransform.right  * 0.5f + Vector3.up, Quaternion.Euler(cachedTransform.forward + Vector3.zero));
+			Instantiate (Resources.Load (path), cachedTransform.position + cachedTransform.forward * 0.5f + cachedTransform.right  * 0.5f + Vector3.up, Quaternion.LookRotation(cachedTransform.forward));
 		}
 	}
 	

@@ -46,7 +46,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-        public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
+        public static bool GetMouseButtonUp(int b) { return up.Contains(KeyCode.Mouse0 + b); }
         public static float GetAxis(string name) { return 0f; }
     }
 
@@ -89,6 +89,9 @@ namespace UnityEngine
     public static class Application
     {
         public static int loadedLevel;
+        // the stand-in runs the Android build
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static bool isMobilePlatform { get { return true; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -106,6 +109,8 @@ namespace UnityEngine
         public static void OpenURL(string url) { Console.Out.WriteLine("Application.OpenURL " + url); }
         public static void Quit() { Console.Out.WriteLine("Application.Quit"); EngineLoop.QuitRequested = true; }
     }
+
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public enum SystemLanguage
     {

@@ -64,8 +64,9 @@ public class SoundController : MonoBehaviour {
     public void SetMood(SoundMood mood, bool playNow = true) {
         Debug.Log(mood);
         if (this.mood != mood) {
+            SoundMood previousMood = this.mood;
             this.mood = mood;
-            if (playNow && !(this.mood == SoundMood.storyTellingTheme && mood == SoundMood.gameplayTheme))
+            if (playNow && !(previousMood == SoundMood.storyTellingTheme && mood == SoundMood.gameplayTheme))
                 Play();
         }
         else if (Account.IsMusicEnabled && !source.isPlaying && playNow)

@@ -112,7 +112,7 @@ public class ScreenController : MonoBehaviour
 
         if (Input.GetKeyUp(KeyCode.Escape))
         {
-            if (dialogScreen)
+            if (dialogScreen && dialogScreen.active)
             {
                 var cmp = dialogScreen.GetComponent<DialogScreen>();
                 cmp.Button2Clicked();

@@ -26,6 +26,7 @@ public class CorpseState : BaseState {
 		Vector3 correctedPosition = new Vector3(corpse.position.x, transform.position.y, corpse.position.z);
 		transform.LookAt(correctedPosition);
 
+		hasNotifiedTeacher = false;
 		SetTeacher();
 		SetDestination();
 
@@ -45,6 +46,7 @@ public class CorpseState : BaseState {
 	}
 
 	private void SetTeacher() {
+		teacher = null;
 		float lastPathLength = float.MaxValue;
 		int bestChoiceIndex = -1;
 
@@ -79,6 +81,10 @@ public class CorpseState : BaseState {
 	}
 
 	private void Patrolling() {
+
+		if (teacher != null && !hasNotifiedTeacher && !teacher.GetComponent<NpcController>().IsAlive) {
+			SetTeacher();
+		}
 
 		if (nav == null || teacher == null) {
 			return;

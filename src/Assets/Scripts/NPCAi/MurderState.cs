@@ -20,6 +20,7 @@ public class MurderState : BaseState {
 
 		base.OnStateEnter(animator, stateInfo, layerIndex);
 
+		hasNotifiedTeacher = false;
 		corpse = aiEventsDetector.lastNotifier;
 		if (corpse != null) {
 			lastCorpsePosition = corpse.transform.position;

@@ -19,6 +19,9 @@ public class NormalState : BaseState {
 
 		if (nav == null) {
 			Init(animator);
+		} else {
+			aiEventsDetector.OnPlayerStrangeAppearance += OnPlayerStrangeAppearance;
+			aiEventsDetector.OnPlayerStartedDialog += OnPlayerStartedDialog;
 		}
 
 	}

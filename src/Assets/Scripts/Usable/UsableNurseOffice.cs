@@ -44,6 +44,8 @@ public class UsableNurseOffice : UsableTalkBench
         base.UpdateSeated(npc, index);
         if (isPlayerNear != isLookingAtPlayer) {
             LookAtPlayer(isPlayerNear);
+        } else if (isPlayerNear) {
+            npc.canLookAtPlayer = true;
         }
     }
 

@@ -26,7 +26,11 @@ public class UsableTalk : UsableObjectByNPC
         }
         if (tmpNpcControllers.Count > 1)
         {
-            currentTalkingNpc = currentTalkingNpc >= tmpNpcControllers.Count - 1 ? 0 : currentTalkingNpc + 1;
+            var users = npcControllers.Keys.ToList();
+            do
+            {
+                currentTalkingNpc = currentTalkingNpc >= users.Count - 1 ? 0 : currentTalkingNpc + 1;
+            } while (!tmpNpcControllers.ContainsKey(users[currentTalkingNpc]));
         }
         else
         {

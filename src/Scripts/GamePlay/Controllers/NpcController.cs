@@ -323,7 +323,10 @@ public class NpcController : BaseUnitController
 		StartCoroutine(Actions.DelayCall(
 			() =>
 			{
-				currenUsableObjectByNPC.StopUsing(this);
+				if (currenUsableObjectByNPC != null)
+				{
+					currenUsableObjectByNPC.StopUsing(this);
+				}
 				Destroy(gameObject);
 			}, 0));
 	}

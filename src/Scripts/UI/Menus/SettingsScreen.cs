@@ -66,6 +66,7 @@ public class SettingsScreen : MonoBehaviour
 
         scrollBar.verticalScrollBar.value = 0;
 
+        selectedLang = Account.Language;
         UpdateButtonsState();
 
         volume.value = Account.Volume;
@@ -196,7 +197,6 @@ public class SettingsScreen : MonoBehaviour
         lockFpsButton.GetComponent<UIButton>().normalSprite = Account.IsFpsLocked ? "checkbox2" : "checkbox1";
         gpgsButton.GetComponent<UIButton>().normalSprite = Prime31.PlayGameServices.isSignedIn() ? "checkbox2" : "checkbox1";
 
-        selectedLang = Account.Language;
         languageLabel.text = selectedLang.ToString();
 
         var langs = new List<string>();
@@ -206,7 +206,7 @@ public class SettingsScreen : MonoBehaviour
         }
 
         languageList.items = langs;
-        languageList.value = Account.Language.ToString();
+        languageList.value = selectedLang.ToString();
 
 
         camStyles = new List<string>();
@@ -362,7 +362,7 @@ public class SettingsScreen : MonoBehaviour
         }
         for (int i = 0; i < 6; i++)
         {
-            if (Input.GetMouseButton(i))
+            if (Input.GetMouseButtonUp(i))
             {
                 lastKey = (KeyCode)System.Enum.Parse(typeof(KeyCode), "Mouse" + i);
             }

@@ -117,5 +117,6 @@ public class ShopItem : MonoBehaviour
     void IAPAndroid_OnInventoryFetched(List<GoogleSkuInfo> obj)
     {
         FetchPrice();
+        SetIfBought();
     }
 }

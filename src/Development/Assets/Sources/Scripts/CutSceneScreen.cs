@@ -48,6 +48,7 @@ public class CutSceneScreen : MonoBehaviour
         if (OnCloseScreen != null)
         {
             OnCloseScreen();
+            OnCloseScreen = null;
         }
         Destroy(gameObject, 1);
         GetComponent<TweenAlpha>().PlayForward();

@@ -104,6 +104,10 @@ public class ExamScreen : MonoBehaviour
 
     void SetAnswer(int answerIndex)
     {
+        if (!isInputEnabled)
+        {
+            return;
+        }
         realAnswers[currentPage] = answerIndex;
         if (doneAnswers.Contains(currentPage))
         {

@@ -62,7 +62,14 @@ public class RainFollowPlayer : MonoBehaviour
 
 
             yield return new WaitForSeconds(1f);
-            transform.position = player.position;
+            if (player == null && GameObject.FindWithTag("Player") != null)
+            {
+                player = GameObject.FindWithTag("Player").transform;
+            }
+            if (player != null)
+            {
+                transform.position = player.position;
+            }
         }
     }
 
