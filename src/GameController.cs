@@ -272,27 +272,27 @@ public class GameController : MonoBehaviour {
     }
 
     void LoadQuests(){
-        string ss = string.Format("Quests/Level{0}", LevelIndex);
-        GameObject[] allObjects = Resources.LoadAll<GameObject>(ss);
+        string path = string.Format("Quests/Level{0}", LevelIndex);
+        GameObject[] allObjects = Resources.LoadAll<GameObject>(path);
         foreach (GameObject go in allObjects) Instantiate(go);
         conditionsController = GameObject.FindWithTag("Quests").GetComponent<ConditionsController>();
         if (conditionsController!=null) conditionsController.Init(this, levelMeta.levelGoalTitle, I18n.GetString(levelMeta.levelGoalInfo));
     }
 
     void LoadLevelObjects() {
-        string ss = string.Format("LevelObjects/Level{0}", LevelIndex);
-        GameObject[] allObjects = Resources.LoadAll<GameObject>(ss);
+        string path = string.Format("LevelObjects/Level{0}", LevelIndex);
+        GameObject[] allObjects = Resources.LoadAll<GameObject>(path);
         foreach (GameObject go in allObjects)
         {
-            GameObject gdi = Instantiate(go);
-            gdi.name = gdi.name.Substring(0, gdi.name.LastIndexOf("(Clone)"));
+            GameObject clone = Instantiate(go);
+            clone.name = clone.name.Substring(0, clone.name.LastIndexOf("(Clone)"));
         }
-        string addedSS = "Mobile";
-        allObjects = Resources.LoadAll<GameObject>(string.Format("{1}/Level{0}/", LevelIndex, addedSS));
+        string platformFolder = "Mobile";
+        allObjects = Resources.LoadAll<GameObject>(string.Format("{1}/Level{0}/", LevelIndex, platformFolder));
         foreach (GameObject go in allObjects)
         {
-            GameObject gdi = Instantiate(go);
-            gdi.name = gdi.name.Substring(0, gdi.name.LastIndexOf("(Clone)"));
+            GameObject clone = Instantiate(go);
+            clone.name = clone.name.Substring(0, clone.name.LastIndexOf("(Clone)"));
         }
     }
 

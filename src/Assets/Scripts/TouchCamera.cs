@@ -60,11 +60,11 @@ public class TouchCamera : MonoBehaviour {
         float d = Vector3.Distance(head.position, cameraAnchorTalkRight.position);
         RaycastHit hit;
         Physics.SphereCast(new Ray(head.position, cameraAnchorTalkRight.position - head.position), 0.35f, out hit, d, ~(1 << Tags.PlayerLayer));
-        bool rightDistance = hit.collider != null;
+        bool isRightBlocked = hit.collider != null;
         RaycastHit hit2;
         Physics.SphereCast(new Ray(head.position, cameraAnchorTalkLeft.position - head.position), 0.35f, out hit2, d, ~(1 << Tags.PlayerLayer));
-        bool leftDistance = hit2.collider != null;
-        SetCameraForDialog(value, rightDistance ? (leftDistance ? null : cameraAnchorTalkLeft) : cameraAnchorTalkRight);
+        bool isLeftBlocked = hit2.collider != null;
+        SetCameraForDialog(value, isRightBlocked ? (isLeftBlocked ? null : cameraAnchorTalkLeft) : cameraAnchorTalkRight);
     }
 
     public void SetCameraForDialog(bool value, Transform trans) {

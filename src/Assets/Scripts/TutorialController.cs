@@ -74,13 +74,13 @@ public class TutorialController : MonoBehaviour {
     private void ShowHint() {
         if (!Account.IsHintEnabled || !player.IsInputEnabled || IsTargetNear())
             return;
-        List<TutorialHintAndTime> input = new List<TutorialHintAndTime>();
+        List<TutorialHintAndTime> fittingHints = new List<TutorialHintAndTime>();
         foreach (var item in hints) {
             if (item.state == CurrentState && item.timeSince < gameController.timeSinceDayStart && item.timeTo > gameController.timeSinceDayStart)
-                input.Add(item);
+                fittingHints.Add(item);
         }
-        if (input.Count > 0)
-            player.HearedTalk(input[Random.Range(0, input.Count)].hintId, player.gameObject, SpeechBubble.white, SpeechBubble.BubbleType.thought, false);
+        if (fittingHints.Count > 0)
+            player.HearedTalk(fittingHints[Random.Range(0, fittingHints.Count)].hintId, player.gameObject, SpeechBubble.white, SpeechBubble.BubbleType.thought, false);
     }
 
     private bool IsTargetNear() {

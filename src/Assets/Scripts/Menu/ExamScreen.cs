@@ -315,29 +315,29 @@ public class ExamScreen : MonoBehaviour
         }
 
         int scientistId = 14;
-        NpcController closet = Quest.FindNpcById(scientistId);
+        NpcController scientist = Quest.FindNpcById(scientistId);
 
         switch (mark)
         {
             case 0:
                 markLabel.text = I18n.GetString("ui.dialogreplies.180");
-                if (closet.IsAlive)
-                    closet.Talk("ui.dialogreplies.176", SpeechBubble.white);
+                if (scientist.IsAlive)
+                    scientist.Talk("ui.dialogreplies.176", SpeechBubble.white);
                 break;
             case 1:
                 markLabel.text = I18n.GetString("ui.dialogreplies.181");
-                if (closet.IsAlive)
-                    closet.Talk("ui.dialogreplies.177", SpeechBubble.white);
+                if (scientist.IsAlive)
+                    scientist.Talk("ui.dialogreplies.177", SpeechBubble.white);
                 break;
             case 2:
                 markLabel.text = I18n.GetString("ui.dialogreplies.182");
-                if (closet.IsAlive)
-                    closet.Talk("ui.dialogreplies.178", SpeechBubble.white);
+                if (scientist.IsAlive)
+                    scientist.Talk("ui.dialogreplies.178", SpeechBubble.white);
                 break;
             case 3:
                 markLabel.text = I18n.GetString("ui.dialogreplies.183");
-                if (closet.IsAlive)
-                    closet.Talk("ui.dialogreplies.179", SpeechBubble.white);
+                if (scientist.IsAlive)
+                    scientist.Talk("ui.dialogreplies.179", SpeechBubble.white);
                 break;
         }
     }

@@ -21,10 +21,10 @@ public class InitLevel1 : MonoBehaviour
 			knife.GetComponent<BoxCollider>().center = new Vector3(knife.GetComponent<BoxCollider>().center.x, knife.GetComponent<BoxCollider>().center.y, 1);
 			
 			Instantiate( Resources.Load("Weapon/Weapon-axe"), new Vector3(12.86f, 1.82f, 101.64f), Quaternion.Euler(new Vector3(   -65, -90f, -176.24f)));
-			GameObject katana0 = Instantiate( Resources.Load("Weapon/Weapon-katana"), new Vector3(4.34f, 14.68f, -23.47f), Quaternion.Euler(new Vector3(   -4.17f, 0, 92.78f))) as GameObject;
-			katana0.GetComponent<BoxCollider>().size = new Vector3(2, katana0.GetComponent<BoxCollider>().size.y, katana0.GetComponent<BoxCollider>().size.z);
-			GameObject katana1 = Instantiate( Resources.Load("Weapon/Weapon-screwdriver"), new Vector3(0.09f, 14.082f, 7.497f), Quaternion.Euler(new Vector3(   0, 90, 90))) as GameObject;
-			katana1.GetComponent<BoxCollider>().size = new Vector3(1, katana1.GetComponent<BoxCollider>().size.y, katana1.GetComponent<BoxCollider>().size.z);
+			GameObject katana = Instantiate( Resources.Load("Weapon/Weapon-katana"), new Vector3(4.34f, 14.68f, -23.47f), Quaternion.Euler(new Vector3(   -4.17f, 0, 92.78f))) as GameObject;
+			katana.GetComponent<BoxCollider>().size = new Vector3(2, katana.GetComponent<BoxCollider>().size.y, katana.GetComponent<BoxCollider>().size.z);
+			GameObject screwdriver = Instantiate( Resources.Load("Weapon/Weapon-screwdriver"), new Vector3(0.09f, 14.082f, 7.497f), Quaternion.Euler(new Vector3(   0, 90, 90))) as GameObject;
+			screwdriver.GetComponent<BoxCollider>().size = new Vector3(1, screwdriver.GetComponent<BoxCollider>().size.y, screwdriver.GetComponent<BoxCollider>().size.z);
 			Instantiate( Resources.Load("Weapon/Weapon-hummer"), new Vector3(7.52f, 12.65f, 41.5f), Quaternion.Euler(new Vector3(   0, 0, 168)));
 		}
 		NurseRandomStockings();

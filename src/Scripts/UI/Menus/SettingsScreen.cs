@@ -61,10 +61,10 @@ public class SettingsScreen : MonoBehaviour
         var cmp = scrollWindow.GetComponent<UIWidget>();
         cmp.SetDimensions(1282, 1500);
 
-        var scrollBar = scrollWindow.transform.parent.GetComponent<UIScrollView>();
+        var scrollView = scrollWindow.transform.parent.GetComponent<UIScrollView>();
 
 
-        scrollBar.verticalScrollBar.value = 0;
+        scrollView.verticalScrollBar.value = 0;
 
         selectedLang = Account.Language;
         UpdateButtonsState();

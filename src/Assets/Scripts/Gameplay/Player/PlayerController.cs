@@ -815,8 +815,8 @@ public class PlayerController : BaseUnitController {
 		characterSound.PlayButtonClick1 ();
 	}
 
-	private void DropWeapon (Weapon.WeaponType index) {
-		string path = Weapon.WeaponResourcePath (index);
+	private void DropWeapon (Weapon.WeaponType weaponType) {
+		string path = Weapon.WeaponResourcePath (weaponType);
 		if (path != string.Empty) {
 			Instantiate (Resources.Load (path), cachedTransform.position + cachedTransform.forward * 0.5f + cachedTransform.right  * 0.5f + Vector3.up, Quaternion.LookRotation(cachedTransform.forward));
 		}
