@@ -408,7 +408,7 @@ public static class Game
         {
             bool inactive = false;
             foreach (GameObject go in EngineLoop.SceneObjects)
-                if (go != null && (Matches(go, spec, true))) inactive = true;
+                if (go != null && Matches(go, spec, true)) inactive = true;
             Out(inactive ? spec + " is not active now" : "no object named " + spec);
             return null;
         }

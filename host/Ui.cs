@@ -19,7 +19,7 @@ public static partial class Ui
     public static void BuildHomeUi()
     {
         Transform root = BuildRoot();
-        GameObject hud = BuildHud(root, false);
+        BuildHud(root, false);
         GameObject pause = BuildPause(root);
         GameObject settings = BuildSettings(root, "SettingsScreen");
         GameObject main = BuildMainMenu(root, settings);

@@ -80,8 +80,7 @@ public static partial class Ui
         Button("UnlockWindowCloseButton", window.transform, ms, "HideActiveBuyUnlockWindow", "ui.dialog.close", "Close");
 
         // shop: a sibling of the menu (the player opens it at home after the menu is gone)
-        GameObject shop = BuildShop(root, ms);
-        ms.shopPanel = shop;
+        ms.shopPanel = BuildShop(root, ms);
         ms.shopMarker = SceneObject("marker_shop");
         ms.shopPlayerPosition = SceneObject("ShopPlayerPosition").transform;
         ms.shopCameraPosition = SceneObject("ShopCameraPosition").transform;

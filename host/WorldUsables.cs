@@ -72,7 +72,7 @@ public static partial class World
                 float[] p;
                 if (!Places.TryGetValue(u.Key, out p)) p = SparePlace(u.Key, spare++);
                 Vector3 pos = new Vector3(p[0], p[1], p[2]);
-                GameObject go = BuildOne(u.Key, holder, pos, p[3], u.Value);
+                BuildOne(u.Key, holder, pos, p[3], u.Value);
                 if (u.Key.StartsWith("Talk-Circle"))
                     Circle(u.Key + "-witness", holder, pos, p[3], u.Value, true);
             }

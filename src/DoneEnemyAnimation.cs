@@ -12,7 +12,7 @@ public class DoneEnemyAnimation : MonoBehaviour
 	void Start ()
 	{
 		hash = HashIDs.Instance();
-		GetComponent<BaseUnitController>().OnAppearanceChanged += new System.Action(OnAppearanceChanged);
+		GetComponent<BaseUnitController>().OnAppearanceChanged += OnAppearanceChanged;
 		OnAppearanceChanged();
 	}
 

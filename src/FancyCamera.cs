@@ -116,10 +116,6 @@ public class FancyCamera : MonoBehaviour
 
 			prevPos = head.position;
 		}
-		
-		Vector3 alpha = head.position;
-		
-		float beta = Vector3.Distance(transform.position, alpha);
 
 		transform.rotation = rotation;
 		transform.position = position;

@@ -264,8 +264,7 @@ public class GameController : MonoBehaviour {
     {
         TextAsset textAsset = (TextAsset)Resources.Load(string.Format("Levels/level{0}", LevelIndex), typeof(TextAsset));
         StringReader stringReader = new StringReader(textAsset.text);
-        var readedObject = new XmlSerializer(typeof(LevelMeta)).Deserialize(stringReader);
-        levelMeta = (LevelMeta)readedObject;
+        levelMeta = (LevelMeta)new XmlSerializer(typeof(LevelMeta)).Deserialize(stringReader);
         foreach (var npc in levelMeta.npcs){
                 NpcController.SpawnNpc(npc);
         }

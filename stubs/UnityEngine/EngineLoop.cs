@@ -329,7 +329,7 @@ namespace UnityEngine
             {
                 if (deferDepth > 0 || quietDepth > 0) outer.AddRange(made); else Activate(made);
             }
-            return original is GameObject ? (Object)root : (Object)map[original];
+            return original is GameObject ? root : (Object)map[original];
         }
 
         static GameObject CopyObject(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)

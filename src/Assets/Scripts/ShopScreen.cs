@@ -63,8 +63,7 @@ public class ShopScreen : MonoBehaviour
                 
             XmlSerializer serializer = new XmlSerializer(typeof(ShopMeta));
                 
-            object result = serializer.Deserialize(new StringReader(asset.text));
-            shopMeta = (ShopMeta)result;
+            shopMeta = (ShopMeta)serializer.Deserialize(new StringReader(asset.text));
         }
     }
 

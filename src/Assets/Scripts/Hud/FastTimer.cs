@@ -23,7 +23,7 @@ public class FastTimer : MonoBehaviour
     public void OnTweenFinished()
     {
         tween.from = tween.to;
-        tween.to = new Vector3((float)UnityEngine.Random.Range(-20, 20), (float)UnityEngine.Random.Range(-20, 20));
+        tween.to = new Vector3(UnityEngine.Random.Range(-20, 20), UnityEngine.Random.Range(-20, 20));
         tween.ResetToBeginning();
         tween.PlayForward();
     }

@@ -22,7 +22,7 @@ public class SpeechBubble : HudIcon
         texture = GetComponentInChildren<UITexture>();
         mainCamera = Camera.main;
 
-        multiplier = (float)UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / (float)Screen.height;
+        multiplier = (float)UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / Screen.height;
         this.target = target.transform;
         label.text = "[000000]" + text;
         texture.color = color;

@@ -42,7 +42,7 @@ public class SpeechBubbleWithTask : HudIcon
         this.icon = icon;
         transform.localScale = Vector3.one;
         mainCamera = Camera.main;
-        multiplier = (float)UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / (float)Screen.height;
+        multiplier = (float)UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / Screen.height;
         this.target = target.transform;
 
         label.text = "[000000]" + text;

@@ -21,7 +21,7 @@ public class TaskIcon : HudIcon
         texture = GetComponentInChildren<UISprite>();
         mainCamera =  Camera.main;
 
-        multiplier = (float) UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / (float) Screen.height;
+        multiplier = (float) UICamera.mainCamera.GetComponentInParent<UIRoot>().minimumHeight / Screen.height;
         this.target = target.transform;
         texture.spriteName = iconPath;
         

@@ -35,8 +35,7 @@ public class ExamScreen : MonoBehaviour
             TextAsset bindata = (TextAsset)Resources.Load("Screens/Tests/ExamData", typeof(TextAsset));
             StringReader stringReader = new StringReader(bindata.text);
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(ExamMeta));
-            object test = xmlSerializer.Deserialize(stringReader);
-            examMeta = (ExamMeta)test;
+            examMeta = (ExamMeta)xmlSerializer.Deserialize(stringReader);
         }
     }
 

@@ -80,8 +80,7 @@ public class NormalState : BaseState {
 	}
 
 	private IEnumerator ResumeUsing() {
-		float delay = 2f;
-		yield return new WaitForSeconds(delay);
+		yield return new WaitForSeconds(2f);
 		npcController.canLookAtPlayer = false;
 	}
 

@@ -18,8 +18,7 @@ public class UsableTalkCircle : UsableTalk
     public override void StartUsing(NpcController npc)
     {
         base.StartUsing(npc);
-        int index = 0;
-        SetDestination(npc.navMeshAgent, patrolWayPoints[index].transform.position, patrolSpeed);
+        SetDestination(npc.navMeshAgent, patrolWayPoints[0].transform.position, patrolSpeed);
 
     }
     

@@ -62,8 +62,7 @@ public class UsableTalkCircleAdvanced : UsableObjectByNPC
     {
         base.StartUsing(npc);
 
-        int index = 0;
-        SetDestination(npc.navMeshAgent, patrolWayPoints[index].transform.position, patrolSpeed);
+        SetDestination(npc.navMeshAgent, patrolWayPoints[0].transform.position, patrolSpeed);
     }
 
     public override void StopUsing(NpcController npc)

@@ -57,7 +57,7 @@ public class Joystick : MonoBehaviour
 		if (value) {
 		    touchIndex = UICamera.currentTouchID;
             Transform bgTrans = joystickBG.transform;
-            initialPos = bgTrans.localPosition = (Vector3)((UICamera.currentTouch.pos - new Vector2 (Screen.width * 0.5f, Screen.height * 0.5f)) * (minHeight / Screen.height) );
+            initialPos = bgTrans.localPosition = (UICamera.currentTouch.pos - new Vector2 (Screen.width * 0.5f, Screen.height * 0.5f)) * (minHeight / Screen.height);
 			joystickImage.transform.localPosition = initialPos;
 		} else {
 		    touchIndex = NO_TOUCH;
