@@ -228,10 +228,10 @@ public static partial class World
         string[] weapons = Enum.GetNames(typeof(Weapon.WeaponType));
         p.weapons = new GameObject[weapons.Length];
         for (int i = 0; i < weapons.Length; i++) p.weapons[i] = Inactive(Node("weapon-" + weapons[i], rightHand, 0, 0, 0));
-        p.weapons[0].SetActive(true);
+        p.weapons[(int)Weapon.WeaponType.empty].SetActive(true);
         string[] items = Enum.GetNames(typeof(CharacterPrefabPreferences.HandItems));
         p.handItems = new GameObject[items.Length];
-        for (int i = 0; i < items.Length; i++) p.handItems[i] = Inactive(Node("item-" + items[i], i == 1 ? leftHand : rightHand, 0, 0, 0));
+        for (int i = 0; i < items.Length; i++) p.handItems[i] = Inactive(Node("item-" + items[i], i == (int)CharacterPrefabPreferences.HandItems.phone ? leftHand : rightHand, 0, 0, 0));
 
         if (isPlayer)
         {

@@ -131,7 +131,7 @@ public class FancyCamera : MonoBehaviour
 			RAY_OFFSET,
 			out _hit,
 			distance,
-			~(1 << 12)
+			~(1 << Tags.PlayerLayer)
 			);
 
 		Debug.DrawRay(
@@ -176,7 +176,7 @@ public class FancyCamera : MonoBehaviour
 				RAY_OFFSET,
 				out _hit,
 				distance,
-				~(1 << 12)
+				~(1 << Tags.PlayerLayer)
 				);
 			
 			bool _hitted = _hit.collider != null;

@@ -26,7 +26,7 @@ public class UsableTalkCircle : UsableTalk
     {
         base.StopUsing(npc);
         npc.anim.SetBool(HashIDs.Instance().TextPhone, false);
-        npc.CurrentAppearance.handItems[1].SetActive(false);
+        npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(false);
 
         GetNextTalkNpc();
 
@@ -82,7 +82,7 @@ public class UsableTalkCircle : UsableTalk
             {
                 GetNextTalkNpc();
                 npc.anim.SetBool(HashIDs.Instance().TextPhone, true);
-                npc.CurrentAppearance.handItems[1].SetActive(true);
+                npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(true);
                 return;
             }
 
@@ -91,7 +91,7 @@ public class UsableTalkCircle : UsableTalk
         {
             GetNextTalkNpc();
             npc.anim.SetBool(HashIDs.Instance().TextPhone, false);
-            npc.CurrentAppearance.handItems[1].SetActive(false);
+            npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(false);
 
             float delay = 7f;
 

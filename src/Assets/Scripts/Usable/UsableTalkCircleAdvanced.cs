@@ -70,7 +70,7 @@ public class UsableTalkCircleAdvanced : UsableObjectByNPC
         base.StopUsing(npc);
         npc.anim.SetBool(HashIDs.Instance().TextPhone, false);
         npc.anim.SetBool(HashIDs.Instance().NervousLook, false);
-        npc.CurrentAppearance.handItems[1].SetActive(false);
+        npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(false);
     }
 
     IEnumerator UpdateUsers()
@@ -178,13 +178,13 @@ public class UsableTalkCircleAdvanced : UsableObjectByNPC
             if (npcsInsideCircle < ENOUGH_TO_TALK)
             {
                 npc.anim.SetBool(HashIDs.Instance().TextPhone, true);
-                npc.CurrentAppearance.handItems[1].SetActive(true);
+                npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(true);
         
             }
             else
             {
                 npc.anim.SetBool(HashIDs.Instance().TextPhone, false);
-                npc.CurrentAppearance.handItems[1].SetActive(false);
+                npc.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.phone].SetActive(false);
             }
         
         }

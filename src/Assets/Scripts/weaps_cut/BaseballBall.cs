@@ -21,7 +21,7 @@ public class BaseballBall : MonoBehaviour {
 
     System.Collections.IEnumerator Move() {
         Vector3 startPos = transform.position;
-        Vector3 endPos = target1.CurrentAppearance.handItems[4].transform.position;
+        Vector3 endPos = target1.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.bat].transform.position;
         while (isTarget1) {
             if (target1.anim.GetCurrentAnimatorStateInfo(0).shortNameHash == hash.BaseballHit) {
                 transform.parent = null;

@@ -30,7 +30,7 @@ public class ConfessChapter2 : ConfessChapter1 {
 				TouchCamera.Instance().SetCameraForDialog(true, GameObject.Find("TableCameraAnchor").transform);
 				player.cachedRigidbody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ;
 				player.EquipWeapon(Weapon.WeaponType.empty, -1);
-				player.CurrentAppearance.handItems[3].SetActive(true);
+				player.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.cup].SetActive(true);
 			}, 0.5f));
 
 			int rivalIDHanako = 6;

@@ -78,7 +78,7 @@ public class InitLevel0 : MonoBehaviour
 					player.anim.SetBool(HashIDs.Instance().SitDrink, true);
 					player.transform.position		= new Vector3(35.6f, -3.63f, -49.9f);
 					player.transform.rotation		= Quaternion.Euler(0, -10, 0);
-					player.CurrentAppearance.handItems[3].SetActive(true);
+					player.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.cup].SetActive(true);
 					Camera.main.transform.position	= GameObject.Find("CameraPos-1").transform.position;
 					Camera.main.transform.rotation	= GameObject.Find("CameraPos-1").transform.rotation;
 					break;
@@ -87,7 +87,7 @@ public class InitLevel0 : MonoBehaviour
 					player.anim.SetBool(HashIDs.Instance().SitRead, true);
 					player.transform.position		= new Vector3(43.23f, -3.61f, -54.97f);
 					player.transform.rotation		= Quaternion.Euler(0, -10, 0);
-					player.CurrentAppearance.handItems[2].SetActive(true);
+					player.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.book].SetActive(true);
 					Camera.main.transform.position	= GameObject.Find("CameraPos-2").transform.position;
 					Camera.main.transform.rotation	= GameObject.Find("CameraPos-2").transform.rotation;
 					break;
@@ -122,8 +122,8 @@ public class InitLevel0 : MonoBehaviour
 			player.anim.SetBool(HashIDs.Instance().SitDrink, 	false);
 			player.anim.SetBool(HashIDs.Instance().SitRead, 	false);
 
-			player.CurrentAppearance.handItems[2].SetActive(false);
-			player.CurrentAppearance.handItems[3].SetActive(false);
+			player.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.book].SetActive(false);
+			player.CurrentAppearance.handItems[(int)CharacterPrefabPreferences.HandItems.cup].SetActive(false);
 
 			player.anim.Play(HashIDs.Instance().idle);
 			player.transform.position		= spawnPoint.position;

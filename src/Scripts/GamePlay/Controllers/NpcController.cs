@@ -346,7 +346,7 @@ public class NpcController : BaseUnitController
 
     private int GetUniformId()
     {
-        return npcMeta.wear == 0 && Account.PlayerAppearance.uniform >= 5 && Account.PlayerAppearance.uniform <= 7
+        return npcMeta.wear == (int)CharacterPrefabPreferences.WearTypes.girlSchool && Account.PlayerAppearance.uniform >= (int)CharacterPrefabPreferences.WearTypes.girl_school_uniform_01 && Account.PlayerAppearance.uniform <= (int)CharacterPrefabPreferences.WearTypes.girl_school_uniform_03
             ? Account.PlayerAppearance.uniform
             : npcMeta.wear;
     }

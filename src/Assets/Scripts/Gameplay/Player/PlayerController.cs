@@ -537,7 +537,7 @@ public class PlayerController : BaseUnitController {
 			TouchCamera.Instance ().SetCameraForDesk (true, target.Find ("CameraAnchorSitDesk"));
 			headIkTarget = target.Find ("headIkTarget");
 			EquipWeapon (Weapon.WeaponType.empty);
-			CurrentAppearance.handItems [3].SetActive (true);
+			CurrentAppearance.handItems [(int)CharacterPrefabPreferences.HandItems.cup].SetActive (true);
 			Achievements.UnlockDrinkTea ();
 		} else {
 			anim.SetBool (hash.SitDrink, false);
@@ -547,7 +547,7 @@ public class PlayerController : BaseUnitController {
 				cachedRigidbody.constraints = RigidbodyConstraints.FreezeRotation;
 			}, 0.3f));
 			TouchCamera.Instance ().SetCameraForDesk (false, null);
-			CurrentAppearance.handItems [3].SetActive (false);
+			CurrentAppearance.handItems [(int)CharacterPrefabPreferences.HandItems.cup].SetActive (false);
 		}
 	}
 	
@@ -555,7 +555,7 @@ public class PlayerController : BaseUnitController {
 		IsInputEnabled = false;
 		HUD.Instance ().ShowPinkFade ();
 		StartCoroutine (Actions.DelayCall ( () => {
-			SetAppearance (appearanceIndex == 1 ? Account.PlayerAppearance.uniform : 1);
+			SetAppearance (appearanceIndex == (int)CharacterPrefabPreferences.WearTypes.girlSport ? Account.PlayerAppearance.uniform : (int)CharacterPrefabPreferences.WearTypes.girlSport);
 		}, 0.5f));
 		StartCoroutine (Actions.DelayCall ( () => {
 			IsInputEnabled = true;
@@ -607,11 +607,10 @@ public class PlayerController : BaseUnitController {
 	private float DistanceToWall () {
 		RaycastHit hit;
 		int backDist = 5;
-		Physics.Raycast (cachedTransform.position + Vector3.up, cachedTransform.forward, out hit, backDist, 1 << 8);
+		Physics.Raycast (cachedTransform.position + Vector3.up, cachedTransform.forward, out hit, backDist, 1 << Tags.AiVisualObstacles);
 	    if (hit.collider != null) {
             RaycastHit hit2;
-            int distToWall = DIST_TO_WALL;
-            Physics.Raycast(cachedTransform.position + Vector3.up, -cachedTransform.forward, out hit2, backDist - hit.distance + distToWall, 1 << 8);
+            Physics.Raycast(cachedTransform.position + Vector3.up, -cachedTransform.forward, out hit2, backDist - hit.distance + DIST_TO_WALL, 1 << Tags.AiVisualObstacles);
             if (hit2.collider == null) {
                 return backDist - hit.distance;
             }
@@ -854,7 +853,7 @@ public class PlayerController : BaseUnitController {
 		
 		if (target == gameObject) {
 			if (playFaceAnimation) {
-				CurrentAppearance.PlayTalkAnimation (I18n.GetString(phraseId).Length * 0.06666667f);
+				CurrentAppearance.PlayTalkAnimation (I18n.GetString(phraseId).Length * NpcController.WORDS_PRONUNCIATION_RATIO);
 			}
 			characterSound.PlayPhrase (phraseId, 0);
 		}

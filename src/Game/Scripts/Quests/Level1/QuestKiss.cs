@@ -54,7 +54,7 @@ public class QuestKiss : Quest
             {
                 NpcController akari = Quest.FindNpcById(AKARI_ID);
                 akari.anim.SetBool(HashIDs.Instance().Embarrassed, false);
-                akari.CurrentAppearance.weapons[3].SetActive(true);
+                akari.CurrentAppearance.weapons[(int)Weapon.WeaponType.kitchenKnife].SetActive(true);
                 StartCoroutine(Actions.DelayCall(() =>
                 {
                     player.cachedTransform.position = playerStartPos - player.cachedTransform.forward;
